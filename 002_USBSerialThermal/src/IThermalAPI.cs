@@ -11,16 +11,16 @@ namespace USBSerialThermal
         Task<bool> SetThermalConfigAsync(SThermalConfig ThermalConfig);
 
         /// <summary>Так как в момент обратного вызова значения структуры могут изменится, поэтому мы возвращаем копию цифр, а не ссылку на объект</summary>
-        event Action<(float DegreeCenter, int CursorMinX, int CursorMinY), (float DegreeCenter, int CursorMaxX, int CursorMaxY)> OnTemperatureData;
+        event Action<(float Temperature, int X, int Y), (float Temperature, int X, int Y)> OnTemperatureData;
 
         /// <summary>Получены тепловые данные о минимальной и максимальной температуре</summary>
         bool IsGotThermalMinMaxData { get; }
 
         /// <summary>Данные теплового датчика, минимум</summary>
-        (float DegreeCenter, int CursorMinX, int CursorMinY) ThermalData_Min { get; }
+        (float Temperature, int X, int Y) ThermalData_Min { get; }
 
         /// <summary>Данные теплового датчика, максимум</summary>
-        (float DegreeCenter, int CursorMaxX, int CursorMaxY) ThermalData_Max { get; }
+        (float Temperature, int X, int Y) ThermalData_Max { get; }
 
         /// <summary>Время обновления данных датчика температуры (не кадров видеоизображения)</summary>
         DateTime ThermalDataUpdateTime { get; }

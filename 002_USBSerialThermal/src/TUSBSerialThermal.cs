@@ -13,11 +13,11 @@ namespace USBSerialThermal
         public event Action OnDisconnect;
         public event Action OnStart;
         public event Action<byte[], int, int, int> OnFrameCaptured;
-        public event Action<(float min, int minX, int minY), (float max, int maxX, int maxY)> OnTemperatureData;
+        public event Action<(float Temperature, int X, int Y), (float Temperature, int X, int Y)> OnTemperatureData;
 
         public bool IsGotThermalMinMaxData { get; private set; } = false;
-        public (float min, int minX, int minY) ThermalData_Min { get; private set; }
-        public (float max, int maxX, int maxY) ThermalData_Max { get; private set; }
+        public (float Temperature, int X, int Y) ThermalData_Min { get; private set; }
+        public (float Temperature, int X, int Y) ThermalData_Max { get; private set; }
         public DateTime ThermalDataUpdateTime { get; private set; } = DateTime.MinValue;
 
 

@@ -20,12 +20,12 @@ namespace USBSerialThermal
         public event Action OnDisconnect;
         public event Action OnStart;
         public event Action<byte[], int, int, int> OnFrameCaptured;
-        public event Action<(float Temp, int X, int Y), (float Temp, int X, int Y)> OnTemperatureData;
+        public event Action<(float Temperature, int X, int Y), (float Temperature, int X, int Y)> OnTemperatureData;
         #endregion
 
         public bool IsGotThermalMinMaxData { get; private set; }
-        public (float Temp, int X, int Y) ThermalData_Min { get; private set; }
-        public (float Temp, int X, int Y) ThermalData_Max { get; private set; }
+        public (float Temperature, int X, int Y) ThermalData_Min { get; private set; }
+        public (float Temperature, int X, int Y) ThermalData_Max { get; private set; }
         public DateTime ThermalDataUpdateTime { get; private set; }
         public bool IsStart => isStarted;
         public bool IsReady => isReady;

@@ -30,12 +30,12 @@ namespace ThermoAppDekstop.Services
         public event Action OnSerial;
         public event Action OnStart;
         public event Action<byte[], int, int, int> OnFrameCaptured;
-        public event Action<(float rawTemp, int x, int y), (float rawTemp, int x, int y)> OnTemperatureData;
+        public event Action<(float Temperature, int X, int Y), (float Temperature, int X, int Y)> OnTemperatureData;
 
         public bool IsGotThermalMinMaxData => CurrentService.IsGotThermalMinMaxData;
         // Значения берём из активного транспорта.
-        public (float rawTemp, int x, int y) ThermalData_Min => CurrentService.ThermalData_Min;
-        public (float rawTemp, int x, int y) ThermalData_Max => CurrentService.ThermalData_Max;
+        public (float Temperature, int X, int Y) ThermalData_Min => CurrentService.ThermalData_Min;
+        public (float Temperature, int X, int Y) ThermalData_Max => CurrentService.ThermalData_Max;
         public DateTime ThermalDataUpdateTime => CurrentService.ThermalDataUpdateTime;
         public bool IsStart => CurrentService.IsStart;
 
@@ -183,7 +183,7 @@ namespace ThermoAppDekstop.Services
         /// Temperature data uses the same active-link filter as frames, so min and max always come
         /// from the link that supplies the image.
         /// </summary>
-        private void TransportOnTemperatureData(IUSBSerialThermal service, (float rawTemp, int x, int y) min, (float rawTemp, int x, int y) max)
+        private void TransportOnTemperatureData(IUSBSerialThermal service, (float Temperature, int X, int Y) min, (float Temperature, int X, int Y) max)
         {
             if (!ReferenceEquals(activeService, service))
             {

@@ -7,6 +7,13 @@ namespace USBSerialThermal.Encoding
     /// </summary>
     class TEncodeU1
     {
+        private enum EEncodeSubboxType
+        {
+            RAW = 0,
+            QUAD = 4,
+            R8_GRADIENT = 8,
+        }
+
         public static void EncodeImage(byte[] rawImage, int BoxSize, out byte[] cmprsImage, out int compLength)
         {
             int imgW = 216;
