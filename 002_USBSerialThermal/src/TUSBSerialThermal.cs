@@ -318,8 +318,8 @@ namespace USBSerialThermal
 
         /// <summary>
         /// Handles text messages from the camera. Matching is by prefix and the first match wins,
-        /// so order matters: a message starting "TPD_PROP_TAU" also starts with "TPD_PROP_TA" and
-        /// is stored in TPD_PROP_TA, never reaching the TAU branch.
+        /// so order matters: "TPD_PROP_TA=" is matched with its '=' so that "TPD_PROP_TAU" passes on
+        /// to the TAU branch.
         /// </summary>
         protected void OnInternalCommand(string command)
         {
@@ -384,7 +384,7 @@ namespace USBSerialThermal
                     }
                     return;
                 }
-                if (command.StartsWith("TPD_PROP_TA"))
+                if (command.StartsWith("TPD_PROP_TA="))
                 {
                     var str = command.Split('=');
                     if (int.TryParse(str[1], out int Data))
@@ -449,6 +449,10 @@ namespace USBSerialThermal
                     {
                         Console.WriteLine("Ошибка чтения команды конфигурации: '" + args + "'");
                     }
+                }
+                if (command.StartsWith("CONFIG_OK") || command.StartsWith("CFG_OK") || command.StartsWith("AUX_OK"))
+                {
+                    Send_ThermalConfig = true;
                 }
             }
             catch (Exception ex)
@@ -578,7 +582,7 @@ namespace USBSerialThermal
             {
                 return null;
             }
-            ThermalImagerSerialView.SendCommand(string.Format("CMDAUXILrn3{0:D4}CMDAXEND", temp));
+            ThermalImagerSerialView.SendCommand(string.Format("CMDAUXIL\r\n3{0:D4}CMDAXEND", temp));
             int Limit = 50;
             while (true)
             {
@@ -610,7 +614,7 @@ namespace USBSerialThermal
             {
                 return null;
             }
-            ThermalImagerSerialView.SendCommand(string.Format("CMDAUXILrn4{0:D4}{1:D4}CMDAXEND", temp1, temp2));
+            ThermalImagerSerialView.SendCommand(string.Format("CMDAUXIL\r\n4{0:D4}{1:D4}CMDAXEND", temp1, temp2));
             int Limit = 50;
             while (true)
             {

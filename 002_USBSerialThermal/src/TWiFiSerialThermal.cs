@@ -30,11 +30,11 @@ namespace USBSerialThermal
         public bool IsStart => isStarted;
         public bool IsReady => isReady;
 
-        private const string Host = "192.168.4.1";
-        private const int Port = 80;
-        private const string FrameStreamUrl = "http://192.168.4.1:80/stream";
-        private const string CommandReadUrl = "http://192.168.4.1:80/getcommands";
-        private const string CommandSendUrl = "http://192.168.4.1:80/command";
+        private readonly string Host;
+        private readonly int Port;
+        private readonly string FrameStreamUrl;
+        private readonly string CommandReadUrl;
+        private readonly string CommandSendUrl;
 
         private const int FrameLengthBytesCount = 4;
         private const int FrameBufferSizeLimit = 25000;
@@ -84,8 +84,16 @@ namespace USBSerialThermal
         private SThermalConfig receivedThermalConfig;
         private bool sendThermalConfig;
 
-        public TWiFiSerialThermal()
+        /// <summary>
+        /// The camera's own access point answers at 192.168.4.1:80; host and port may point elsewhere.
+        /// </summary>
+        public TWiFiSerialThermal(string host = "192.168.4.1", int port = 80)
         {
+            Host = host;
+            Port = port;
+            FrameStreamUrl = $"http://{host}:{port}/stream";
+            CommandReadUrl = $"http://{host}:{port}/getcommands";
+            CommandSendUrl = $"http://{host}:{port}/command";
             httpClient = new HttpClient
             {
                 Timeout = Timeout.InfiniteTimeSpan
@@ -235,7 +243,7 @@ namespace USBSerialThermal
         public Task<bool?> RECAL_ONE_POINT(int temp)
         {
             SendCommand(
-                $"CMDAUXILrn3{temp:D4}CMDAXEND");
+                $"CMDAUXIL\r\n3{temp:D4}CMDAXEND");
 
             return Task.FromResult<bool?>(null);
         }
@@ -243,7 +251,7 @@ namespace USBSerialThermal
         public Task<bool?> RECAL_TWO_POINT(int temp1, int temp2)
         {
             SendCommand(
-                $"CMDAUXILrn4{temp1:D4}{temp2:D4}CMDAXEND");
+                $"CMDAUXIL\r\n4{temp1:D4}{temp2:D4}CMDAXEND");
 
             return Task.FromResult<bool?>(null);
         }

@@ -27,6 +27,18 @@ namespace USBSerialThermal.Tests
         }
 
         [Fact]
+        public void BinaryForm_ReadsBackEveryField()
+        {
+            var bytes = Sample().Serialize();
+            Assert.Equal(23, bytes.Length);
+            var back = new SThermalConfig();
+            Assert.True(back.Deserialize(bytes));
+            AssertSame(Sample(), back);
+            bytes[0] = 12;
+            Assert.False(new SThermalConfig().Deserialize(bytes));
+        }
+
+        [Fact]
         public void TextForm_OtherVersionOrShortString_IsRefused()
         {
             var config = new SThermalConfig();

@@ -34,12 +34,13 @@ namespace USBSerialThermal.Encoding
         }
 
         /// <summary>
-        /// The source grid is hard-coded as 128x96, so this fits only a 256x192 image whatever
-        /// width and height are passed.
+        /// The source grid is half the width and height of the image, as EncodeImage makes it.
         /// </summary>
         public static byte[] DecodeImage(byte[] data, int width, int height)
         {
             byte[] img = new byte[width * height];
+            int srcW = width / 2;
+            int srcH = height / 2;
 
             for (int i = 0; i < height; i++)
             {
@@ -56,21 +57,21 @@ namespace USBSerialThermal.Encoding
 
                     // At the right and bottom edges the neighbour is clamped, so the last source
                     // pixel is repeated instead of read out of range.
-                    if (i2x >= 128)
-                        i2x = 127;
+                    if (i2x >= srcW)
+                        i2x = srcW - 1;
 
-                    if (i2y >= 96)
-                        i2y = 95;
+                    if (i2y >= srcH)
+                        i2y = srcH - 1;
 
                     //offset in fx and fy:
                     float dx = (fx - i1x);
                     float dy = (fy - i1y);
 
                     byte res = (byte)(
-                        (1f - dx) * (1f - dy) * (data[i1y * 128 + i1x]) +
-                                dx * (1f - dy) * (data[i1y * 128 + i2x]) +
-                        (1f - dx) * dy * (data[i2y * 128 + i1x]) +
-                                dx * dy * (data[i2y * 128 + i2x]));
+                        (1f - dx) * (1f - dy) * (data[i1y * srcW + i1x]) +
+                                dx * (1f - dy) * (data[i1y * srcW + i2x]) +
+                        (1f - dx) * dy * (data[i2y * srcW + i1x]) +
+                                dx * dy * (data[i2y * srcW + i2x]));
 
                     img[(i * width) + j] = res;
                 }

@@ -45,8 +45,8 @@ namespace USBSerialThermal.Structs
         public UInt16 SHUTTER_PROP_TEMP_THRESHOLD_B { get; set; } = 5;
 
         /// <summary>
-        /// Layout: one version byte (13), then each property in declaration order, little-endian,
-        /// as BinaryWriter writes it. Deserialize_V13 must read the fields in this same order.
+        /// Layout: one version byte (13), then each property in declaration order as a little-endian
+        /// UInt16, as BinaryWriter writes it. Deserialize_V13 must read the fields in this same order.
         /// </summary>
         public byte[] Serialize()
         {
@@ -61,8 +61,8 @@ namespace USBSerialThermal.Structs
                     bwrite.Write(TPD_PROP_DISTANCE); 
                     bwrite.Write(TPD_PROP_TU);
                     bwrite.Write(TPD_PROP_TA);
-                    bwrite.Write(TPD_PROP_EMS);
-                    bwrite.Write(TPD_PROP_TAU);
+                    bwrite.Write((UInt16)TPD_PROP_EMS);
+                    bwrite.Write((UInt16)TPD_PROP_TAU);
                     bwrite.Write(TPD_PROP_GAIN_SEL);
                     bwrite.Write(SHUTTER_PROP_SWITCH);
                     bwrite.Write(SHUTTER_PROP_MIN_INTERVAL);
