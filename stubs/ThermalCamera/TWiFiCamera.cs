@@ -14,9 +14,13 @@ namespace ThermalCamera
     public class TWiFiCamera : IDisposable
     {
         private const int FrameIntervalMs = 100;
+        private const int MessageGapMs = 20;
         private readonly HttpListener listener = new HttpListener();
         private readonly BlockingCollection<byte[]> messages = new BlockingCollection<byte[]>();
         private readonly CancellationTokenSource stop = new CancellationTokenSource();
+        // Only the newest connection of each stream is served: an older one the host has left.
+        private int streamConnection;
+        private int commandsConnection;
 
         public TWiFiCamera(byte[] picture, float minTemp, float maxTemp)
         {
@@ -67,7 +71,8 @@ namespace ThermalCamera
                 {
                     case "/stream":
                         response.SendChunked = true;
-                        while (!stop.IsCancellationRequested)
+                        int stream = Interlocked.Increment(ref streamConnection);
+                        while (!stop.IsCancellationRequested && stream == streamConnection)
                         {
                             byte[] frame = Device.CaptureTileU2();
                             if (frame != null)
@@ -77,10 +82,14 @@ namespace ThermalCamera
                         break;
                     case "/getcommands":
                         response.SendChunked = true;
-                        while (!stop.IsCancellationRequested)
+                        int commands = Interlocked.Increment(ref commandsConnection);
+                        while (!stop.IsCancellationRequested && commands == commandsConnection)
                         {
-                            if (messages.TryTake(out byte[] message, 100))
-                                await Send(response, message);
+                            if (!messages.TryTake(out byte[] message, 100))
+                                continue;
+                            await Send(response, message);
+                            // The host reads each write as one message: a pause keeps two apart.
+                            await Task.Delay(MessageGapMs);
                         }
                         break;
                     case "/command":
