@@ -17,5 +17,11 @@ namespace USBSerialThermal
         TileU1 = 10,
         TileU2 = 20,
         CLR_LL = 100,
+        /// <summary>
+        /// Chosen by the app's performance quality (1 and 0). The device command for them is not
+        /// known, so SET_COMPRESSION_METHOD sends nothing.
+        /// </summary>
+        ULAW = 1001,
+        AGC = 1002,
     }
 }

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using ThermoAppDekstop.Panels.Home.InstrumentsOnFrame;
 using System.ComponentModel;
 using ThermoAppDekstop.Services;
-using ThermoAppDekstop.Windows;
 using System.Threading;
 using ThermoAppDekstop.Resources;
 

@@ -5,7 +5,7 @@ using SixLabors.ImageSharp.PixelFormats;
 using System.Windows;
 using System.Windows.Threading;
 using System.Media;
-using ThermoAppDekstop.Models;
+using ThermoAppPC.Models;
 
 namespace ThermoAppDekstop.Services
 {

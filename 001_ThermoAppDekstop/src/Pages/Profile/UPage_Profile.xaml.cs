@@ -1,11 +1,9 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using ThermoAppDekstop.GLControlerAssembly;
 using ThermoAppDekstop.Panels.UsualElements;
 using ThermoAppDekstop.Pages.Settings;
 using ThermoAppDekstop.Pages.Settings.SettingsPages;
-using ThermoAppDekstop.Panels.MainPage;
 using ThermoAppDekstop.Resources;
 using ThermoAppDekstop.Services;
 

@@ -2,10 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Navigation;
-using ThermoAppDekstop.GLControlerAssembly;
 using ThermoAppDekstop.Panels.UsualElements;
 using ThermoAppDekstop.Pages.Settings.SettingsPages;
-using ThermoAppDekstop.Panels.MainPage;
 using ThermoAppDekstop.Resources;
 using ThermoAppDekstop.Services;
 

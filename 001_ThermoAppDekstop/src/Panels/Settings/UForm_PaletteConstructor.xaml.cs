@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using ThermoAppDekstop.Palettes;
 using ThermoAppDekstop.Services;
 using ThermoAppDekstop.Utilits;
 using static System.Net.Mime.MediaTypeNames;

@@ -132,7 +132,7 @@ namespace ThermoAppDekstop.Panels.Tutorial
                 StartMode = true;
             }
 
-            else if ((int)TutorialService.TutorialStage - 1 == (int)TTutorialService.ETutorialStage.Stage_MainMenuButton)
+            else if ((int)TutorialService.TutorialStage - 1 == (int)TTutorialService.ETutorialStage.Stage_MainMenuButton_Support)
             {
                 var mainWindow = System.Windows.Application.Current.MainWindow as MainWindow;
                 mainWindow.ShowHideMainMenu(true);

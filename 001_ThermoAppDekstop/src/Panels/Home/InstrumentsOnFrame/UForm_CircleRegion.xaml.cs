@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using ThermoAppDekstop.Panels.Home.InstrumentsOnFrame.RectRegion;
 using ThermoAppDekstop.Services;
 
 namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame

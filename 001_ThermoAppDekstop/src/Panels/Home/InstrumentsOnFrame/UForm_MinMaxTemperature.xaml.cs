@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using ThermoAppDekstop.Pages;
 using ThermoAppDekstop.Services;
-using ThermoAppDekstop.UControles;
 
 namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame;
 
@@ -41,7 +40,7 @@ public partial class UForm_MinMaxTemperature : UserControl, INotifyPropertyChang
     /// Текущее положение маркера: (Позиция на экране, положение на самой картинке).
     /// При записи координат, меняет положение маркера на экране.
     /// </summary>
-    public (float, float) Position
+    public (float x, float y) Position
     {
         get => position;
         // The stored value is the canvas point ChangeTemp returns, not the image coordinates

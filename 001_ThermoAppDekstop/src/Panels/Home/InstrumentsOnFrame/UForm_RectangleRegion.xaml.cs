@@ -683,7 +683,7 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
         /// <summary>
         /// The hot point always comes first and the cold point second.
         /// </summary>
-        public List<(float xParent, float yParent, float Temperature)> GetParametrs()
+        public List<(float, float, float)> GetParametrs()
         {
             return new List<(float xParent, float yParent, float Temperature)>
             {

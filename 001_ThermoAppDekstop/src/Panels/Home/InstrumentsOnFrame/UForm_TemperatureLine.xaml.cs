@@ -654,7 +654,7 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
         /// <summary>
         /// Hot point first, then cold; callers depend on this order.
         /// </summary>
-        public List<(float X, float Y, float temp)> GetParametrs()
+        public List<(float, float, float)> GetParametrs()
         {
             List<(float X, float Y, float temp)> parameters = new List<(float X, float Y, float temp)>();
             parameters.Add((HotPoint.Position.x, HotPoint.Position.y, HotPoint.Temperature));

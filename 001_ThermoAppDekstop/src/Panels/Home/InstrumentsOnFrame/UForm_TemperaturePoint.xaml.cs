@@ -318,7 +318,7 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
         /// A point marker reports a single entry made of its canvas top-left corner and its
         /// temperature.
         /// </summary>
-        public List<(float X, float Y, float Temp)> GetParametrs() => new List<(float X, float Y, float Temp)>{
+        public List<(float, float, float)> GetParametrs() => new List<(float X, float Y, float Temp)>{
             (
                 (float)Canvas.GetLeft(this),
                 (float)Canvas.GetTop(this),

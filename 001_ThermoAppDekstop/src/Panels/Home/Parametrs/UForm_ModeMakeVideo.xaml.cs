@@ -15,6 +15,7 @@ using SixLabors.ImageSharp.Processing;
 using SixLabors.ImageSharp.Formats.Jpeg;
 using SixLabors.ImageSharp.PixelFormats;
 using System.Windows.Threading;
+using ResizeMode = System.Windows.ResizeMode;
 
 namespace ThermoAppDekstop.Panels.Home.Parametrs
 {
@@ -256,7 +257,7 @@ namespace ThermoAppDekstop.Panels.Home.Parametrs
             // Создаём изображение из Rgba массива байт
             SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgba32> image = THelperWithImages.CreateImageFromRgbaArray(
                 THelperWithImages.UseGradientToImage(
-                    THelperWithImages.RotateImage(ImageBytes, Width, Height, THelperWithImages.Side.Right,out _NewWidth,out _NewHeight), SettingsManager.Instance.settings_camera.SelectedPalette, _NewWidth, _NewHeight),
+                    THelperWithImages.RotateImage(ImageBytes, Width, Height, 90,out _NewWidth,out _NewHeight), SettingsManager.Instance.settings_camera.SelectedPalette, _NewWidth, _NewHeight),
                 _NewWidth,
                 _NewHeight
                 );
