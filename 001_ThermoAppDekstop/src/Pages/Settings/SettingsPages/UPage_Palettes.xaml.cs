@@ -618,6 +618,9 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
                 case "TextBox_PaletteName": ChangeNamePalette(UsedTextBox); break;
 
                 case "TextBox_PointPosition":
+                    // The slider takes the typed 0..100 and moves the point through Slider_ValueChanged.
+                    if (double.TryParse(UsedTextBox.Text, out double position))
+                        Slider_PointPosition.Value = position;
                     break;
             }
             ChangeParametrs = false;

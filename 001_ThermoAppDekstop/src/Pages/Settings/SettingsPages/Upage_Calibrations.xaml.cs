@@ -142,6 +142,9 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
                 case "TextBox_TemperatureShift":
                     SetTemperatureShift(TB.Text);
                     break;
+                case "TextBox_MeasurementDistance":
+                    SetMeasurementDistance(TB.Text);
+                    break;
                 case "TextBox_ReflectionTemperature":
                     SetReflectionTemperature(TB.Text);
                     break;
