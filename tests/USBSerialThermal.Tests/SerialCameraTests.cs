@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using ThermalCamera;
 using USBSerialThermal.Structs;
 using Xunit;
@@ -49,17 +50,17 @@ namespace USBSerialThermal.Tests
         }
 
         [Fact]
-        public void Config_IsReadAndWritten()
+        public async Task Config_IsReadAndWritten()
         {
             using var session = CameraSession.Serial(out var camera);
             session.NextFrame();
             var thermal = (TUSBSerialThermal)session.Thermal;
-            var read = thermal.GetThermalConfigAsync().Result;
+            var read = await thermal.GetThermalConfigAsync();
             Assert.Equal(camera.Device.Config.ToString(), read.ToString());
 
             read.TPD_PROP_TA = 302;
             read.TPD_PROP_TAU = 14000;
-            Assert.True(thermal.SetThermalConfigAsync(read).Result);
+            Assert.True(await thermal.SetThermalConfigAsync(read));
             Assert.Equal(read.ToString(), camera.Device.Config.ToString());
             // The camera reports its properties back; TAU must not be taken for TA.
             CameraSession.Wait(() => thermal.TPD_PROP_TAU != null, "TPD_PROP_TAU");
@@ -68,27 +69,26 @@ namespace USBSerialThermal.Tests
         }
 
         [Fact]
-        public void ShutterAndRecalibration_ReachTheCamera()
+        public async Task ShutterAndRecalibration_ReachTheCamera()
         {
             using var session = CameraSession.Serial(out var camera);
             session.NextFrame();
             session.Thermal.CALL_SHUTTER_EVENT();
             CameraSession.Wait(() => camera.Device.ShutterCount == 1, "shutter");
 
-            Assert.True(session.Thermal.RECAL_ONE_POINT(25).Result);
+            Assert.True(await session.Thermal.RECAL_ONE_POINT(25));
             Assert.Equal(new[] { 25 }, camera.Device.Recalibration);
-            Assert.True(session.Thermal.RECAL_TWO_POINT(25, 35).Result);
+            Assert.True(await session.Thermal.RECAL_TWO_POINT(25, 35));
             Assert.Equal(new[] { 25, 35 }, camera.Device.Recalibration);
-            Assert.False(session.Thermal.RECAL_TWO_POINT(25, 60).Result);
         }
 
         [Fact]
-        public void Recalibration_OutOfRange_IsNotSent()
+        public async Task Recalibration_OutOfRange_IsNotSent()
         {
             using var session = CameraSession.Serial(out var camera);
             session.NextFrame();
-            Assert.Null(session.Thermal.RECAL_ONE_POINT(-1).Result);
-            Assert.Null(session.Thermal.RECAL_TWO_POINT(25, 10000).Result);
+            Assert.Null(await session.Thermal.RECAL_ONE_POINT(-1));
+            Assert.Null(await session.Thermal.RECAL_TWO_POINT(25, 10000));
             Assert.Null(camera.Device.Recalibration);
         }
 

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using ThermalCamera;
 using Xunit;
 
@@ -26,17 +27,17 @@ namespace USBSerialThermal.Tests
         }
 
         [Fact]
-        public void ConfigAndRecalibration_ReachTheCamera()
+        public async Task ConfigAndRecalibration_ReachTheCamera()
         {
             using var session = Connect(out var camera);
             using (camera)
             {
                 session.NextFrame();
-                var read = session.Thermal.GetThermalConfigAsync().Result;
+                var read = await session.Thermal.GetThermalConfigAsync();
                 Assert.Equal(camera.Device.Config.ToString(), read.ToString());
 
                 read.TPD_PROP_DISTANCE = 150;
-                Assert.True(session.Thermal.SetThermalConfigAsync(read).Result);
+                Assert.True(await session.Thermal.SetThermalConfigAsync(read));
                 Assert.Equal(150, camera.Device.Config.TPD_PROP_DISTANCE);
 
                 session.Thermal.RECAL_ONE_POINT(30);
