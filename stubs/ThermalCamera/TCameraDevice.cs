@@ -19,42 +19,34 @@ namespace ThermalCamera
         private readonly Queue<byte[]> outgoing = new Queue<byte[]>();
         private string pending = string.Empty;
         private bool inAux;
-        private byte[] picture;
-        private float minTemp;
-        private float maxTemp;
+        private readonly byte[] picture;
+        private readonly float minTemp;
+        private readonly float maxTemp;
+        private bool isStreaming;
 
+        /// <summary>A 216x152 grey picture, row by row, and the temperatures of its darkest and brightest pixel.</summary>
         public TCameraDevice(byte[] picture, float minTemp, float maxTemp)
         {
-            SetPicture(picture, minTemp, maxTemp);
+            if (picture.Length != Width * Height)
+                throw new ArgumentException($"The picture must be {Width}x{Height} bytes.");
+            this.picture = (byte[])picture.Clone();
+            this.minTemp = minTemp;
+            this.maxTemp = maxTemp;
         }
 
         public SThermalConfig Config { get; } = new SThermalConfig();
         public EThermalCompressionMethod Mode { get; private set; } = EThermalCompressionMethod.None;
-        public bool IsStreaming { get; private set; }
         public bool IsPaused { get; private set; }
         public int ShutterCount { get; private set; }
         /// <summary>Temperatures of the last recalibration that the device accepted.</summary>
         public int[] Recalibration { get; private set; }
-
-        /// <summary>A 216x152 grey picture, row by row, and the temperatures of its darkest and brightest pixel.</summary>
-        public void SetPicture(byte[] grey, float min, float max)
-        {
-            if (grey.Length != Width * Height)
-                throw new ArgumentException($"The picture must be {Width}x{Height} bytes.");
-            lock (sync)
-            {
-                picture = (byte[])grey.Clone();
-                minTemp = min;
-                maxTemp = max;
-            }
-        }
 
         /// <summary>Says READYCMD: the device waits for STARTCMD.</summary>
         public void PowerOn()
         {
             lock (sync)
             {
-                IsStreaming = false;
+                isStreaming = false;
                 IsPaused = false;
                 outgoing.Clear();
                 Say("READYCMD\r\n");
@@ -98,7 +90,7 @@ namespace ThermalCamera
         {
             lock (sync)
             {
-                if (!IsStreaming || IsPaused)
+                if (!isStreaming || IsPaused)
                     return;
                 string header = Encode(Mode, out byte[] payload);
                 outgoing.Enqueue(Frame(header + "\r\n", payload, "FRAMEEND\r\n"));
@@ -111,7 +103,7 @@ namespace ThermalCamera
         {
             lock (sync)
             {
-                if (!IsStreaming || IsPaused)
+                if (!isStreaming || IsPaused)
                     return null;
                 Encode(EThermalCompressionMethod.TileU2, out byte[] payload);
                 SayAux(TemperatureMessage());
@@ -137,7 +129,7 @@ namespace ThermalCamera
             switch (command)
             {
                 case "STARTCMD":
-                    IsStreaming = true;
+                    isStreaming = true;
                     IsPaused = false;
                     Say("STARTCMD\r\n");
                     break;
