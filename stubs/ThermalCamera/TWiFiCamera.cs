@@ -2,7 +2,6 @@
 // GET /stream (endless TileU2 frames), GET /getcommands (endless messages, one per write) and
 // GET /command?cmd=&token= (answered CONFIRM:<cmd>:<token>, then acted on as the serial camera does).
 using System;
-using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -16,7 +15,6 @@ namespace ThermalCamera
         private const int FrameIntervalMs = 100;
         private const int MessageGapMs = 20;
         private readonly HttpListener listener = new HttpListener();
-        private readonly BlockingCollection<byte[]> messages = new BlockingCollection<byte[]>();
         private readonly CancellationTokenSource stop = new CancellationTokenSource();
         // Only the newest connection of each stream is served: an older one the host has left.
         private int streamConnection;
@@ -32,7 +30,6 @@ namespace ThermalCamera
             listener.Prefixes.Add($"http://{Host}:{Port}/");
             listener.Start();
             Task.Run(AcceptLoop);
-            Task.Run(DeviceLoop);
         }
 
         public const string Host = "127.0.0.1";
@@ -47,18 +44,6 @@ namespace ThermalCamera
                 try { context = await listener.GetContextAsync(); }
                 catch (Exception) { return; }
                 _ = Task.Run(() => Serve(context));
-            }
-        }
-
-        /// <summary>Takes what the device says; the Wi-Fi camera only streams TileU2, so frames come from /stream.</summary>
-        private async Task DeviceLoop()
-        {
-            while (!stop.IsCancellationRequested)
-            {
-                byte[] message;
-                while ((message = Device.Next()) != null)
-                    messages.Add(message);
-                await Task.Delay(10);
             }
         }
 
@@ -85,8 +70,13 @@ namespace ThermalCamera
                         int commands = Interlocked.Increment(ref commandsConnection);
                         while (!stop.IsCancellationRequested && commands == commandsConnection)
                         {
-                            if (!messages.TryTake(out byte[] message, 100))
+                            // What the device says goes out here; its frames go out on /stream.
+                            byte[] message = Device.Next();
+                            if (message == null)
+                            {
+                                await Task.Delay(10);
                                 continue;
+                            }
                             await Send(response, message);
                             // The host reads each write as one message: a pause keeps two apart.
                             await Task.Delay(MessageGapMs);
