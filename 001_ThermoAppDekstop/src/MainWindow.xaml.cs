@@ -35,6 +35,7 @@ namespace ThermoAppDekstop
         public MainWindow()
         {
             InitializeComponent();
+            MainMenu.MakeAllButtonsUnselected();
             MainMenu.Button_Home.MakeButtonSelected();
             HomePage = new UPage_Home();
             // The home page goes into the shared page list first, so OpenHomePage finds this

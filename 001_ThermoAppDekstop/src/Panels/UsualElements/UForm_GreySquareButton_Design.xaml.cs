@@ -18,8 +18,8 @@ namespace ThermoAppDekstop.Panels.UsualElements
         /// Button and image sizes are separate, so a 40 by 40 button can hold a 24 by 24 image with
         /// padding around it.
         /// </summary>
-        private static readonly DependencyProperty ButtonWidthProperty = DependencyProperty.Register("ButtonWidth", typeof(string), typeof(UForm_GreySquareButton), new PropertyMetadata(string.Empty));
-        private static readonly DependencyProperty ButtonHeightProperty = DependencyProperty.Register("ButtonHeight", typeof(string), typeof(UForm_GreySquareButton), new PropertyMetadata(string.Empty));
+        private static readonly DependencyProperty ButtonWidthProperty = DependencyProperty.Register("ButtonWidth", typeof(string), typeof(UForm_GreySquareButton), new PropertyMetadata("40"));
+        private static readonly DependencyProperty ButtonHeightProperty = DependencyProperty.Register("ButtonHeight", typeof(string), typeof(UForm_GreySquareButton), new PropertyMetadata("40"));
         /// <summary>
         /// Strings convert to doubles on binding; an empty value leaves the image at its natural
         /// size.

@@ -97,8 +97,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
         }
 
         /// <summary>
-        /// The chosen folder always goes into the text box. It is written to the settings here only
-        /// when the stored path did not exist when the dialog opened.
+        /// The chosen folder goes into the text box and into the settings.
         /// </summary>
         private void ButtonOpenDialog_Click(object sender, RoutedEventArgs e)
         {
@@ -106,19 +105,16 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
 
             folderDialog.Multiselect = false;
             folderDialog.Title = LocalizationResource.SelectFolder;
-            bool IsSetStartPath = false;
 
             // Проверяем, существует ли путь из настроек
             if (Path.Exists(SettingsManager.Instance.settings.SaveTo))
             {
                 folderDialog.InitialDirectory = SettingsManager.Instance.settings.SaveTo;
-                IsSetStartPath = true;
             }
 
             if (folderDialog.ShowDialog() == true)
             {
-                if (!IsSetStartPath)
-                    SettingsManager.Instance.settings.SaveTo = folderDialog.FolderName;
+                SettingsManager.Instance.settings.SaveTo = folderDialog.FolderName;
 
                 TextBox_SavePath.Text = folderDialog.FolderName;
             }

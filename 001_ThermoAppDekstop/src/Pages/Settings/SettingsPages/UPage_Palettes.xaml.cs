@@ -475,7 +475,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
 
         private void ChangeNamePalette(TextBox UsedTextBox)
         {
-            var currentPalettes = PalletesList.ToList();
+            var currentPalettes = PalletesList.Where(x => x != SelectedPalette).ToList();
 
             // A name that is not yet taken is used as typed; otherwise the lowest free suffix is
             // appended, e.g. "Iron" becomes "Iron(1)" and then "Iron(2)". After 999 tries the name
@@ -484,6 +484,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
             {
                 SelectedPalette.PalletName = UsedTextBox.Text;
                 ListBox_PalettesList.Items.Refresh();
+                ChangeSettingPalette();
                 return;
             }
 
@@ -495,6 +496,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
                 {
                     SelectedPalette.PalletName = UsedTextBox.Text + $"({size})";
                     ListBox_PalettesList.Items.Refresh();
+                    ChangeSettingPalette();
                     return;
                 }
                 size++;
@@ -609,7 +611,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
 
             if (!ChangeParametrs)
             {
-                UsedTextBox.Text = StartText;
+                UsedTextBox.SetCurrentValue(TextBox.TextProperty, StartText);
                 return;
             }
 

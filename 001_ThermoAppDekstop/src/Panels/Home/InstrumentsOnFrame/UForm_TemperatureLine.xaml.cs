@@ -635,15 +635,15 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
         /// <summary>
         /// Maps a point inside this control to image pixel indices. The image is rotated relative
         /// to the screen: the screen's vertical fraction is scaled by WidthImage and the flipped
-        /// horizontal fraction by HeightImage. The pair comes back swapped, so the caller's .x is
+        /// horizontal fraction by HeightImage, each kept inside the frame. The pair comes back swapped, so the caller's .x is
         /// the screen-Y-based value. Example: top + yEllipse = 50, yParent = 100, WidthImage = 160
         /// gives 80; left + xEllipse = 30, xParent = 120, HeightImage = 120 gives (1 - 0.25) * 120
         /// = 90; the result is (80, 90).
         /// </summary>
         public (int x, int y) GetCoords(float xParent, float yParent, float xEllipse, float yEllipse)
         {
-            int y = (int)Math.Round((Canvas.GetTop(this) + yEllipse) / yParent * SettingsManager.Instance.settings_camera.WidthImage);
-            int x = (int)Math.Round((1 - (Canvas.GetLeft(this) + xEllipse) / xParent) * SettingsManager.Instance.settings_camera.HeightImage);
+            int y = Math.Clamp((int)Math.Round((Canvas.GetTop(this) + yEllipse) / yParent * SettingsManager.Instance.settings_camera.WidthImage), 0, (int)SettingsManager.Instance.settings_camera.WidthImage - 1);
+            int x = Math.Clamp((int)Math.Round((1 - (Canvas.GetLeft(this) + xEllipse) / xParent) * SettingsManager.Instance.settings_camera.HeightImage), 0, (int)SettingsManager.Instance.settings_camera.HeightImage - 1);
 
             return (y, x);
         }

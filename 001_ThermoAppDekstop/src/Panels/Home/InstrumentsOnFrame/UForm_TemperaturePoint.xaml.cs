@@ -308,6 +308,10 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
             // This is a row-major index into the frame: row HeightCoordinate, column
             // WidthCoordinate.
             var ind = (int)Math.Round((double)(HeightCoordinate * CamSettings.WidthImage + WidthCoordinate));
+            if (ind >= Image.Length - 1)
+            {
+                return;
+            }
             // Each byte is scaled linearly from 0–255 onto the range from minTemp to minTemp +
             // difference. For example, 128 with minTemp 20 and difference 10 gives about 25.0.
             float temperature = minTemp + Image[ind] * difference / 255;
