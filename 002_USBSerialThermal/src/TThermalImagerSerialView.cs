@@ -398,7 +398,7 @@ namespace USBSerialThermal
 									}
 									PartialClearBuffer(EndLinePosition + 2);
 
-									goto CHECKLEGIT;
+									continue;
 								} else if (Commnd == Command_Start) {
 									if (!IsStart) {
 										IsStart = true;
@@ -409,10 +409,10 @@ namespace USBSerialThermal
 									}
 									PartialClearBuffer(EndLinePosition + 2);
 
-									goto CHECKLEGIT;
+									continue;
 								} else if (Commnd == Command_Stop) {
 									PartialClearBuffer(EndLinePosition + 2);
-									goto CHECKLEGIT;
+									continue;
 								} else if (Commnd == Command_CmdIntrn_Begin) {
 									CommandStartPosition = (EndLinePosition + 2);
 								} else if (Commnd == Command_CmdIntrn_End) {

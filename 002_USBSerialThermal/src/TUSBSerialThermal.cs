@@ -441,14 +441,15 @@ namespace USBSerialThermal
                 if (command.StartsWith("CONFIG="))
                 {
                     var args = command.Replace("CONFIG=", "");
-                    // GetThermalConfigAsync polls this property. It is set before parsing, so a
-                    // config that fails to parse still ends the wait with a partly filled object.
-                    Received_ThermalConfig = new SThermalConfig();
-                    bool result = Received_ThermalConfig.FromString(args);
+                    // GetThermalConfigAsync polls this property, so it is set only after the config
+                    // has parsed.
+                    var config = new SThermalConfig();
+                    bool result = config.FromString(args);
                     if (!result)
                     {
                         Console.WriteLine("Ошибка чтения команды конфигурации: '" + args + "'");
                     }
+                    else Received_ThermalConfig = config;
                 }
                 if (command.StartsWith("CONFIG_OK") || command.StartsWith("CFG_OK") || command.StartsWith("AUX_OK"))
                 {

@@ -753,10 +753,11 @@ namespace USBSerialThermal
 
         private async Task SendCommandAsync(string command)
         {
-            // A command equal to the last confirmed one is skipped. The shutter trigger is exempt
-            // so it can fire repeatedly. lastCommand is cleared on disconnect, so the first
-            // command after a reconnect is always sent.
-            if (command == lastCommand && command != "CMDSHTTR")
+            // A command equal to the last confirmed one is skipped. The shutter trigger and the aux
+            // requests, which each wait for an answer, are exempt so they can be sent repeatedly.
+            // lastCommand is cleared on disconnect, so the first command after a reconnect is
+            // always sent.
+            if (command == lastCommand && command != "CMDSHTTR" && !command.StartsWith("CMDAUXIL"))
                 return;
 
             // Cancelling both reads makes the loops reopen their streams, so each stream starts
@@ -1039,10 +1040,10 @@ namespace USBSerialThermal
                 {
                     string json = command.Replace("CONFIG=", string.Empty);
 
-                    // Publishing the object is what GetThermalConfigAsync polls for, so it must be
-                    // set only after a full CONFIG reply.
-                    receivedThermalConfig = new SThermalConfig();
-                    receivedThermalConfig.FromString(json);
+                    // Publishing the object is what GetThermalConfigAsync polls for, so it is set
+                    // only once a full CONFIG reply has been read into it.
+                    var config = new SThermalConfig();
+                    if (config.FromString(json)) receivedThermalConfig = config;
                 }
                 else if (command.StartsWith("CONFIG_OK") ||
                          command.StartsWith("CFG_OK") ||

@@ -66,6 +66,7 @@ namespace OpenTK.Graphics.OpenGL4
         public static void TexImage2D(TextureTarget target, int level, PixelInternalFormat internalformat, int width, int height, int border, PixelFormat format, PixelType type, IntPtr pixels) { }
         public static void TexImage2D<T>(TextureTarget target, int level, PixelInternalFormat internalformat, int width, int height, int border, PixelFormat format, PixelType type, T[] pixels) where T : struct { }
         public static void BindVertexArray(int array) { }
+        public static void DeleteVertexArray(int array) { }
         public static void BindBuffer(BufferTarget target, int buffer) { }
         public static void BufferData(BufferTarget target, IntPtr size, IntPtr data, BufferUsageHint usage) { }
         public static void DeleteBuffer(int buffer) { }

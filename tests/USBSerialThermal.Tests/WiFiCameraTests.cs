@@ -35,6 +35,7 @@ namespace USBSerialThermal.Tests
                 session.NextFrame();
                 var read = await session.Thermal.GetThermalConfigAsync();
                 Assert.Equal(camera.Device.Config.ToString(), read.ToString());
+                Assert.NotNull(await session.Thermal.GetThermalConfigAsync());
 
                 read.TPD_PROP_DISTANCE = 150;
                 Assert.True(await session.Thermal.SetThermalConfigAsync(read));

@@ -238,7 +238,7 @@ namespace ThermoAppDekstop.Pages
             }
             // The clipboard gets the source paths as a file drop list, the same form Explorer uses
             // for copied files.
-            System.Windows.Clipboard.SetFileDropList(files);
+            if (files.Count > 0) System.Windows.Clipboard.SetFileDropList(files);
         }
 
         public void Button_SaveChosen_Click(object setter, RoutedEventArgs e)

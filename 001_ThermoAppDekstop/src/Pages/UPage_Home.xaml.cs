@@ -121,7 +121,7 @@ namespace ThermoAppDekstop.Pages
                     // again in between is merged into this pass rather than lost.
                     ChangeMaxMinPoint = false;
                     
-                    if (CheckVisibilityMaxMin)
+                    if (CheckVisibilityMaxMin && Application.Current != null)
                         Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => 
                         {  
                             VisibleMaxMinPoints(); 
@@ -539,9 +539,9 @@ namespace ThermoAppDekstop.Pages
             }
 
             MakeParametrsCollapsed();
-            // SelectedElement itself is not cleared here, so it still refers to the removed figure
-            // after deletion.
+            // The removed figure is no longer selected afterwards.
             ElementsOnFrame.Remove(SelectedElement);
+            SelectedElement = null;
             Parametrs.DeleteParametrs.ListBox_ElementsOnFrame.ItemsSource = ElementsOnFrame.Select(x => x.InstrumentName);
         }
 

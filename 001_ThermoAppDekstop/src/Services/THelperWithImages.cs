@@ -59,6 +59,8 @@ namespace ThermoAppDekstop.Services
             // Only multiples of 90 are handled: 90 gives step 1, and 45 rounds down to step 0. A
             // negative angle gives a negative step, which is outside the dx and dy tables.
             int rotationStep = (rotationDegrees % 360) / 90;
+            // A quarter turn scales the rotated coordinates against the swapped target sides.
+            if (rotationStep % 2 == 1) { xRatio = (float)sourceWidth / targetHeight; yRatio = (float)sourceHeight / targetWidth; }
 
             for (int y = 0; y < targetHeight; y++)
             {
@@ -75,11 +77,11 @@ namespace ThermoAppDekstop.Services
                     {
                         // The offsets shift negative rotated coordinates back into the 0..size-1
                         // range.
-                        rotatedX += targetWidth - 1;
+                        rotatedX += (rotationStep == 3 ? targetHeight : targetWidth) - 1;
                     }
                     if (rotationStep == 1 || rotationStep == 2)
                     {
-                        rotatedY += targetHeight - 1;
+                        rotatedY += (rotationStep == 1 ? targetWidth : targetHeight) - 1;
                     }
 
 
@@ -172,11 +174,11 @@ namespace ThermoAppDekstop.Services
             }
 
             // Only 90, 180 and 270 rotate; any other step returns the input array itself, not a
-            // copy.
+            // copy, with the source size.
             int rotationStep = (Angle % 360) / 90;
 
-            Height = 0;
-            Width = 0;
+            Height = sourceHeight;
+            Width = sourceWidth;
 
             if (rotationStep == 2)
             {

@@ -113,6 +113,11 @@ namespace ThermoAppDekstop.Services
             {
                 return false;
             }
+            // The port is held by another program.
+            catch (UnauthorizedAccessException ex)
+            {
+                return false;
+            }
 
             // The port is saved only after a successful open, so the next TryGetDevice takes this
             // saved name first.
@@ -124,9 +129,8 @@ namespace ThermoAppDekstop.Services
         public void Close()
         {
 
-            // The port is released only while it is open; a port that closed by itself keeps its
-            // Serial reference.
-            if (IsOpen)
+            // The port is released whether it is still open or closed by itself.
+            if (Serial is not null)
             {
                 Serial.Close();
                 Serial.Dispose();
@@ -167,9 +171,10 @@ namespace ThermoAppDekstop.Services
             {
                 Serial.WriteLine(line);
             }
+            // A broken port is not written again; the next read fails the same way and the read
+            // loop reopens the port.
             catch (System.IO.IOException EX)
             {
-                WriteLine(line);
                 return;
             }
             catch (TimeoutException EX)
@@ -179,19 +184,19 @@ namespace ThermoAppDekstop.Services
         }
 
         /// <summary>
-        /// Lookup order: a saved port name containing "COM", then the port found for the configured
-        /// Device_Name, then the port found for the built-in device name.
+        /// Lookup order: a saved port name containing "COM" that exists now, then the port found for
+        /// the configured Device_Name, then the port found for the built-in device name.
         /// </summary>
         protected bool TryGetDevice(out string? PortName)
         {  
             if (SettingsManager.Instance.settings.Device_COMPort != null && SettingsManager.Instance.settings.Device_COMPort != "")
-                if(SettingsManager.Instance.settings.Device_COMPort.Contains("COM"))
+                if(SettingsManager.Instance.settings.Device_COMPort.Contains("COM") && SerialPort.GetPortNames().Contains(SettingsManager.Instance.settings.Device_COMPort))
                 {
                     PortName = SettingsManager.Instance.settings.Device_COMPort;
                     return true;
                 }
 
-            if (SettingsManager.Instance.settings.Device_Name != null || SettingsManager.Instance.settings.Device_Name != "")
+            if (SettingsManager.Instance.settings.Device_Name != null && SettingsManager.Instance.settings.Device_Name != "")
             {
                 PortName = TUSBDeviceHelper.GetCOMPortByDeviceName(SettingsManager.Instance.settings.Device_Name);
 

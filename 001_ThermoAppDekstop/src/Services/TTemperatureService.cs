@@ -120,11 +120,11 @@ namespace ThermoAppDekstop.Services
 
             for (int i = 0; i < imageBytes.Length; i += 4)
             {
+                // A new minimum is still compared for the maximum, so the first pixel counts too.
                 if (imageBytes[i] < xColor)
                 {
                     xColor = imageBytes[i];
                     nColorByteIndex = i;
-                    continue;
                 }
 
                 if (imageBytes[i] > nColor)

@@ -109,6 +109,11 @@ namespace ThermoAppDekstop.Services
         /// <param name="BitRate">битрейт видео</param>
         public void Start(string OutputFile, int Width, int Height, int BitRate = 800000)
         {
+            // The previous worker finalizes its file first, and frames left from that recording
+            // are dropped.
+            encodeThread?.Join();
+            while (FrameQueue.TryTake(out Bitmap stale)) stale.Dispose();
+
             this.videoWidth = Width;
             this.videoHeight = Height;
             this.outputFile = OutputFile;
@@ -119,8 +124,8 @@ namespace ThermoAppDekstop.Services
             // SetCurrentLength for every sample.
             this.frameSizeBytes = BYTES_PER_PIXEL * videoWidth * videoHeight;
 
-            // Cleared here and set only by the worker after MF init succeeds, so Stop called right
-            // after Start may see false and cancel nothing.
+            // Cleared here and set only by the worker after MF init succeeds; Stop cancels the
+            // worker either way.
             HasStarted = false;
             this.encodeTaskCTS?.Dispose();
             this.encodeTaskCTS = new CancellationTokenSource();
@@ -138,10 +143,10 @@ namespace ThermoAppDekstop.Services
         /// </summary>
         public void Stop()
         {
-            // Only cancellation ends the loop; frames already in FrameQueue are not drained and
-            // stay for the next recording.
+            // Only cancellation ends the loop, also while the worker is still initializing; frames
+            // left in FrameQueue are dropped by the next Start.
             frames = 0;
-            if (HasStarted)
+            if (encodeTaskCTS != null)
             {
                 encodeTaskCTS.Cancel();
                 HasStarted = false;
@@ -197,6 +202,7 @@ namespace ThermoAppDekstop.Services
                         // written.
                         if (Succeeded(hr))
                             hr = WriteFrame(frame);
+                        frame.Dispose();
                     }
                 }
                 catch (Exception)

@@ -85,8 +85,8 @@ namespace ThermoAppDekstop.Utilits
             foreach (var s in SerialPorts)
             {
 
-                // Non-USB ports end up with all-null parts, so they match any non-USB entity that
-                // also has all-null parts.
+                // Non-USB ports end up with all-null parts, so they are matched by their full
+                // device ID instead.
                 GetUSBDeviceIDParts(s.Properties["PNPDeviceID"].Value.ToString(), out string sPID, out string sVID, out string sMI);
 
                 foreach (var p in PnPEntities)
@@ -97,7 +97,7 @@ namespace ThermoAppDekstop.Utilits
 
                         // Only the first match is taken for each port. Two ports with the same
                         // DeviceID would make Add throw.
-                        if (pPID == sPID && pVID == sVID && pMI == sMI)
+                        if (pPID == sPID && pVID == sVID && pMI == sMI && (sVID != null || p.Properties["DeviceID"].Value.ToString() == s.Properties["PNPDeviceID"].Value.ToString()))
                         {
                             result.Add(s.Properties["DeviceID"].Value.ToString(), p.Properties["Name"].Value.ToString());
                             break;
@@ -137,7 +137,7 @@ namespace ThermoAppDekstop.Utilits
                     {
                         GetUSBDeviceIDParts(s.Properties["PNPDeviceID"].Value.ToString(), out string sPID, out string sVID, out string sMI);
 
-                        if (pPID == sPID && pVID == sVID && pMI == sMI && s.Properties["DeviceID"].Value != null)
+                        if (pPID == sPID && pVID == sVID && pMI == sMI && (sVID != null || p.Properties["DeviceID"].Value.ToString() == s.Properties["PNPDeviceID"].Value.ToString()) && s.Properties["DeviceID"].Value != null)
                         {
                             portByName = s.Properties["DeviceID"].Value.ToString();
                             break;
@@ -176,7 +176,7 @@ namespace ThermoAppDekstop.Utilits
                     {
                         GetUSBDeviceIDParts(p.Properties["DeviceID"].Value.ToString(), out string pPID, out string pVID, out string pMI);
 
-                        if (pPID == sPID && pVID == sVID && pMI == sMI && p.Properties["Name"].Value != null)
+                        if (pPID == sPID && pVID == sVID && pMI == sMI && (sVID != null || p.Properties["DeviceID"].Value.ToString() == s.Properties["PNPDeviceID"].Value.ToString()) && p.Properties["Name"].Value != null)
                         {
                             nameByPort = p.Properties["Name"].Value.ToString();
                             break;

@@ -153,8 +153,8 @@ namespace USBSerialThermal.Encoding
                     max = (byte)(tmpMax / boxSize);
                     break;
                 case 135:
-                    min = box[boxSize - 1, 0];
-                    max = box[0, boxSize - 1];
+                    min = box[0, boxSize - 1];
+                    max = box[boxSize - 1, 0];
                     break;
                 default:
                     break;

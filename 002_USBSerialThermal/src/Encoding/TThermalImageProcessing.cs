@@ -175,7 +175,7 @@ namespace USBSerialThermal.Encoding
             {
                 for (int x = 0; x < Width; x++)
                 {
-                    temp[y + x * Heigth] = Data[x + (y * Width)];
+                    temp[(Heigth - 1 - y) + x * Heigth] = Data[x + (y * Width)];
                 }
             }
             return temp;

@@ -134,9 +134,8 @@ namespace ThermoAppDekstop.Pages.Device
             Automatic_shutter_mode.Content = LocalizationResource.Automatic_shutter_mode + ": ";
 
 
-            Value_Automatic_shutter_mode.Content = LocalizationResource.On;
-            Value_Gain_mode.Content = LocalizationResource.On;
-            Value_Condition.Content = LocalizationResource.Connected;
+            // The values follow the actual state, in the new language.
+            UpdateValues();
             Label_COMPortsAndDevices.Content = LocalizationResource.COMPortsAndDevices;
         }
         private void UpdateValues()
@@ -201,7 +200,7 @@ namespace ThermoAppDekstop.Pages.Device
                 thread.Start();
                 LoadingElement.Visibility = System.Windows.Visibility.Visible;
             }
-            catch (Exception) { }
+            catch (Exception) { Panels.UsualElements.UWindow_MessageBox.Show(false, LocalizationResource.Device_Connection_Error); }
         }
         public void DeviceConnectingProccess()
         {

@@ -26,7 +26,7 @@ namespace ThermoAppDekstop.Pages.Info
         }
         private void UpdateLanguage()
         {
-            InfoTextBlock.Text = LocalizationResource.Info_Browser;
+            InfoTextBlock.Text = File.Exists(InfoDocumentPath) ? LocalizationResource.Info_Browser : LocalizationResource.Info_Loss;
             Title.Text = LocalizationResource.Reference;
 
         }

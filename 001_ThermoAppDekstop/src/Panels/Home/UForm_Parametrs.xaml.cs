@@ -39,9 +39,9 @@ public partial class UForm_Parametrs : UserControl
             // The outgoing form is hidden before the new one is stored, so exactly one form shows
             // at a time; a form chosen again stays shown.
             if (selectedParametrForm != null && selectedParametrForm != value) selectedParametrForm.ShowHide(false);
-            // The panel toggles only when switching between "some form" and "no form"; swapping
-            // one form for another leaves the panel open.
-            if ((selectedParametrForm != null && value == null) || (selectedParametrForm == null && value != null)) ShowHideParametrs();
+            // The panel opens or closes only when switching between "some form" and "no form";
+            // swapping one form for another leaves the panel open.
+            if ((selectedParametrForm != null && value == null) || (selectedParametrForm == null && value != null)) ShowHideParametrs(value != null);
             selectedParametrForm = value;
         }
     }

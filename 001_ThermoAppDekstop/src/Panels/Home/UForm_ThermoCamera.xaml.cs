@@ -78,15 +78,15 @@ namespace ThermoAppDekstop.Panels.Home
         }
 
         /// <summary>
-        /// Subscribes to the control's events and the capture service's events. The constructor
-        /// does not wait for this to finish.
+        /// Subscribes to the control's events before the first await, so no load is missed, and
+        /// to the capture service's events. The constructor does not wait for this to finish.
         /// </summary>
         public async void MakeEvents()
         {
+            Loaded += ThermoCamera_Loaded;
+            Unloaded += ThermoCamera_Unloaded;
             await Task.Run(() => 
             {
-                Loaded += ThermoCamera_Loaded;
-                Unloaded += ThermoCamera_Unloaded;
                 App.uSBCaptureService.OnSerial += USBConnect;
                 App.uSBCaptureService.OnConnect += USBConnect;
                 App.uSBCaptureService.OnDisconnect += USBDisconnect;
@@ -108,6 +108,11 @@ namespace ThermoAppDekstop.Panels.Home
         private const double _kMaxDelayMc = 250;
         private DateTime _lastResumeTime = DateTime.MinValue;
         private DateTime _lastPauseTime = DateTime.MinValue;
+        /// <summary>
+        /// The last start or stop; each one waits for the one before, so they reach the capture
+        /// service in the order they were called.
+        /// </summary>
+        private Task _lastCapturingChange = Task.CompletedTask;
 
 
         /// <summary>
@@ -243,6 +248,7 @@ namespace ThermoAppDekstop.Panels.Home
                         });
 
                         var memoryStreams = PreloadImages(images);
+                        foreach (var image in images) image.Dispose();
                         if (Application.Current != null)
                         {
                             // Background priority keeps preview updates behind input and rendering
@@ -305,8 +311,10 @@ namespace ThermoAppDekstop.Panels.Home
 
         public async Task StartCapturingVideo()
         {
-            await Task.Run(async () =>
+            var previous = _lastCapturingChange;
+            await (_lastCapturingChange = Task.Run(async () =>
             {
+                await previous;
                 // The handler is attached before the wait and the resume, so the first resumed
                 // frame is not missed.
                 App.uSBCaptureService.OnFrameCaptured += FrameCaptured;
@@ -329,12 +337,14 @@ namespace ThermoAppDekstop.Panels.Home
                 // Min/max reporting is enabled again on every resume.
                 App.ThermalConfig.ENABLE_MINMAX = 1;
                 App.uSBCaptureService.SetThermalConfigAsync(App.ThermalConfig);
-            });
+            }));
         }
         public async Task StopCapturingVideo()
         {
-            await Task.Run(async () =>
+            var previous = _lastCapturingChange;
+            await (_lastCapturingChange = Task.Run(async () =>
             {
+                await previous;
                 // Вычислим, сколько мы сейчас играем и подождём.
                 TimeSpan playedFor = DateTime.UtcNow - _lastResumeTime;
 
@@ -350,7 +360,7 @@ namespace ThermoAppDekstop.Panels.Home
                 // The handler is detached only after the pause, so frames arriving before the
                 // pause are still handled.
                 App.uSBCaptureService.OnFrameCaptured -= FrameCaptured;
-            });
+            }));
         }
         public void USBConnect()
         {

@@ -196,11 +196,12 @@ namespace ThermoAppDekstop.Panels.Settings
         {
             if(e.LeftButton == MouseButtonState.Released) { return; }
             Point mousePosition = e.GetPosition(ColorRectangle);
-            double newX = mousePosition.X - 6.5;
-            double newY = mousePosition.Y - 6.5;
-            // Not clamped here; the DragDelta handler clamps once the mouse moves.
+            // Clamped like DragDelta, and the colour follows at once, even without a move.
+            double newX = Math.Clamp(mousePosition.X - 6.5, 0, ColorRectangle.Width - 13);
+            double newY = Math.Clamp(mousePosition.Y - 6.5, 0, ColorRectangle.Height - 13);
             Canvas.SetLeft(RectangelThumb, newX);
             Canvas.SetTop(RectangelThumb, newY);
+            UpdateCurrentColor(null);
             RectangelThumb.RaiseEvent(e);
         }
 
@@ -208,9 +209,9 @@ namespace ThermoAppDekstop.Panels.Settings
         {
             // The square's right edge shows the hue at full saturation and brightness.
             RegionColor = TColorConverter.HSVToRGB((float)GradientLineSlider.Value, 1, 1);
-            // Only user drags update the colour; slider changes made in code, as in
-            // SetCurrentColor, are followed by their own update.
-            if (Mouse.LeftButton == MouseButtonState.Pressed) {
+            // Only the user's own slider changes (drag, click, wheel or keys) update the colour;
+            // slider changes made in code, as in SetCurrentColor, are followed by their own update.
+            if (GradientLineSlider.IsMouseOver || GradientLineSlider.IsKeyboardFocusWithin) {
                 UpdateCurrentColor(null);
             }
         }
@@ -354,6 +355,8 @@ namespace ThermoAppDekstop.Panels.Settings
                 case "Input_Hex":
                     try
                     {
+                        // Only six digits are taken; shorter text would parse as a short colour form.
+                        if (UsedTextBox.Text.Length != 6) throw new FormatException();
                         Color test = (Color)ColorConverter.ConvertFromString("#FF" + UsedTextBox.Text);
                     }
                     catch

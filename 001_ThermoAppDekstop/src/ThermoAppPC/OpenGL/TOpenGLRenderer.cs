@@ -129,11 +129,14 @@ namespace ThermoAppPC.OpenGL
         }
 
         /// <summary>
-        /// Must run on the GL thread with the context current. Queued texture uploads are applied
-        /// first, so this frame shows them.
+        /// Must run on the GL thread with the context current. Deletions queued by Cleanup run
+        /// first and the resources are built again; then queued texture uploads are applied, so
+        /// this frame shows them.
         /// </summary>
         public void Render()
         {
+            ProcessDeleteQueue();
+            LoadResources();
             ProcessUpdateQueue();
 
             GL.ClearColor(0.3f, 0.7f, 0.7f, 1.0f);
@@ -202,7 +205,7 @@ namespace ThermoAppPC.OpenGL
                     string info = new StringBuilder(infoLength).ToString();
                     GL.GetProgramInfoLog(shaderProgram, infoLength, out infoLength, out info);
 
-                    Console.Write("GL4", $"Couldn't link shaderProgram: {info.ToString()}");
+                    Console.Write("GL4: {0}", $"Couldn't link shaderProgram: {info.ToString()}");
                 }
                 GL.DeleteProgram(shaderProgram);
                 throw new InvalidOperationException("Unable to link shaderProgram");
@@ -300,7 +303,7 @@ namespace ThermoAppPC.OpenGL
                 {
                     GL.GetShaderInfoLog(shader, infoLength, out infoLength, out info);
 
-                    Console.Write("GL4", $"Couldn't compile shader: {info}");
+                    Console.Write("GL4: {0}", $"Couldn't compile shader: {info}");
                 }
 
                 GL.DeleteShader(shader);
@@ -321,7 +324,7 @@ namespace ThermoAppPC.OpenGL
             textureId = GL.GenTexture();
             GL.BindTexture(TextureTarget.Texture2D, textureId);
 
-            var bitmap = new Bitmap(path);
+            using var bitmap = new Bitmap(path);
             var data = bitmap.LockBits(
                new Rectangle(0, 0, bitmap.Width, bitmap.Height),
                System.Drawing.Imaging.ImageLockMode.ReadOnly,
@@ -458,8 +461,7 @@ namespace ThermoAppPC.OpenGL
         }
 
         /// <summary>
-        /// Deletions are deferred so they can run on the GL thread. Render processes only the
-        /// update queue.
+        /// Deletions are deferred so they can run on the GL thread, where Render processes them.
         /// </summary>
         private void QueueDelete(Action deleteAction)
         {
@@ -482,15 +484,17 @@ namespace ThermoAppPC.OpenGL
         }
 
         /// <summary>
-        /// Queues the release of the buffer, texture, shaders and program. Clearing loaded lets
-        /// LoadResources build everything again.
+        /// Queues the release of the buffer, vertex array, textures, shaders and program. Clearing
+        /// loaded lets LoadResources build everything again.
         /// </summary>
         public void Cleanup()
         {
             QueueDelete(() =>
             {
                 DeleteVertexBuffer();
+                GL.DeleteVertexArray(vertexArray);
                 DeleteTexture();
+                GL.DeleteTexture(gradientPoints);
                 DeleteShaders();
                 GL.DeleteProgram(shaderProgram);
                 shaderProgram = 0;

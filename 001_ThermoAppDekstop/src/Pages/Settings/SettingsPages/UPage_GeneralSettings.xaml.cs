@@ -318,7 +318,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
         /// <summary>
         /// Every threshold setter follows the same rule. Blank input returns and leaves both the
         /// setting and the box as they are. Unparseable input restores the box from the stored
-        /// value. A number is rounded in the display unit, converted to kelvin, truncated to int
+        /// value. A number is rounded in the display unit, converted to kelvin, rounded to int
         /// and clamped to 253..423 K. For example, 200 °C gives 473.15 K, then 473, clamped to 423,
         /// and it is shown back as 150 because 423 − 273.15 = 149.85 rounds to 150.
         /// </summary>
@@ -330,10 +330,10 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
             // "12,5" and "12.5" both read as 12.5 whichever interface language is active.
             if (double.TryParse(input.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out double value))
             {
-                // The value is rounded before conversion, and the int cast then truncates the
-                // kelvin result. In Celsius, 20 becomes 293.15 K, stored as 293, and shown again
-                // as 20.
-                int newValue = (int)this.GetKelvinTemperature((float)Math.Round(value));
+                // The value is rounded before conversion, and the kelvin result is rounded again,
+                // so it reads back as typed in any unit. In Celsius, 20 becomes 293.15 K, stored
+                // as 293, and shown again as 20.
+                int newValue = (int)Math.Round(this.GetKelvinTemperature((float)Math.Round(value)));
 
                 // Because newValue is an int, these bounds act as 253 and 423 K. In Celsius that
                 // is about −20 to 150.
@@ -358,7 +358,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
 
             if (double.TryParse(input.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out double value))
             {
-                int newValue = (int)this.GetKelvinTemperature((float)Math.Round(value));
+                int newValue = (int)Math.Round(this.GetKelvinTemperature((float)Math.Round(value)));
 
                 if (newValue < 253.15) newValue = 253;
                 if (newValue > 423.15) newValue = 423;
@@ -378,7 +378,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
 
             if (double.TryParse(input.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out double value))
             {
-                int newValue = (int)this.GetKelvinTemperature((float)Math.Round(value));
+                int newValue = (int)Math.Round(this.GetKelvinTemperature((float)Math.Round(value)));
 
                 if (newValue < 253.15) newValue = 253;
                 if (newValue > 423.15) newValue = 423;
@@ -399,7 +399,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
 
             if (double.TryParse(input.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out double value))
             {
-                int newValue = (int)this.GetKelvinTemperature((float)Math.Round(value));
+                int newValue = (int)Math.Round(this.GetKelvinTemperature((float)Math.Round(value)));
 
                 if (newValue < 253.15) newValue = 253;
                 if (newValue > 423.15) newValue = 423;

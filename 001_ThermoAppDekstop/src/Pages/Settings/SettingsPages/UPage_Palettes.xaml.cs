@@ -167,7 +167,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
                                          THelperWithImages.RotateImage(ImageBytes, Width, Height, 90, out newWidth, out newHeight),
                                          SettingsManager.Instance.settings_camera.SelectedPalette, newWidth, newHeight);
 
-            var ImageToShow = THelperWithImages.CreateImageFromRgbaArray(RotatedAndColoredImage, newWidth, newHeight);
+            using var ImageToShow = THelperWithImages.CreateImageFromRgbaArray(RotatedAndColoredImage, newWidth, newHeight);
 
             MemoryStream stream = new MemoryStream();
             ImageToShow.Save(stream, new SixLabors.ImageSharp.Formats.Jpeg.JpegEncoder());
@@ -212,6 +212,8 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
                 ListBox_PointList.SelectedIndex = ListBox_PointList.Items.Count - 1;
                 ListBox_PointList.SelectedIndex = 0;
             }
+            // A palette keeps at least one point.
+            Button_DeletePoint.IsEnabled = SelectedPalette.Points.Count > 1;
 
             ChangeSettingPalette();
         }

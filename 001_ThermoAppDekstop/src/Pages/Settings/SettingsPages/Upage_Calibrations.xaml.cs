@@ -239,8 +239,8 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
             }
 
             // The input is rounded in the user's scale before conversion, and the Kelvin result is
-            // truncated to int. The limits below are therefore checked in whole Kelvin.
-            var newTR = (int)GetKelvinTemperature((float)Math.Round(delta));
+            // rounded to int. The limits below are therefore checked in whole Kelvin.
+            var newTR = (int)Math.Round(GetKelvinTemperature((float)Math.Round(delta)));
             // The upper bound depends on gain mode: 230–500 K when it is on and 230–900 K when it
             // is off. The lower bound is the same in both modes.
             if (SettingsManager.Instance.settings.Calibration_GainMode == true)
@@ -283,7 +283,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
                 return;
             }
 
-            var newTA = (int)GetKelvinTemperature((float)Math.Round(delta));
+            var newTA = (int)Math.Round(GetKelvinTemperature((float)Math.Round(delta)));
             if (SettingsManager.Instance.settings.Calibration_GainMode == true)
             {
                 if (newTA < LowLimit)

@@ -505,8 +505,9 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
             int radius = (int)Math.Sqrt(Math.Pow(EndX - StartX, 2) + Math.Pow(EndY - StartY, 2));
 
             // Инициализация минимального и максимального значений яркости
-            (float,int,int) minBrightness = (0, 0, 0);
-            (float,int,int) maxBrightness = (255, 0, 0);
+            // Starting outside 0..255 lets the first pixel inside the circle set both.
+            (float,int,int) minBrightness = (-1, 0, 0);
+            (float,int,int) maxBrightness = (256, 0, 0);
             unsafe
             { // Перебор квадрата, описанного вокруг окружности
                 // Pixels are read as one byte per pixel, row by row, with a stride of WidthImage.

@@ -56,7 +56,7 @@ public partial class UForm_PaletteScale : UserControl, INotifyPropertyChanged
         nameof(HottestTempLabel_Content),
         typeof(string), typeof(UForm_PaletteScale), new PropertyMetadata(string.Empty));
 
-    private string HottestTempLabel_Content
+    public string HottestTempLabel_Content
     {
         get => (string)GetValue(HottestTempLabel_ContentProperty);
         set

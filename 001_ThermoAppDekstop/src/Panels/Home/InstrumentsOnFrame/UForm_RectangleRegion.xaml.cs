@@ -569,11 +569,11 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
             {
                 startY = y2;
             }
-            // Maximum starts at 0 and minimum at 255, so the first pixel scanned replaces at least
-            // one of them. Because the comparisons are strict, a tie keeps the earliest pixel
-            // found in row order.
-            var maxValues = (TempValue: (float)0, CoordX: 0, CoordY: 0);
-            var minValues = (TempValue: (float)255, CoordX: 0, CoordY: 0);
+            // Maximum starts at -1 and minimum at 256, so the first pixel scanned replaces both.
+            // Because the comparisons are strict, a tie keeps the earliest pixel found in row
+            // order.
+            var maxValues = (TempValue: (float)-1, CoordX: 0, CoordY: 0);
+            var minValues = (TempValue: (float)256, CoordX: 0, CoordY: 0);
 
             // The unsafe pointer walk reads each row as a contiguous run of width-image bytes,
             // starting at startX.

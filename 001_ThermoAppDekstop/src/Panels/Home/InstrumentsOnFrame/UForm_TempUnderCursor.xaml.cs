@@ -61,7 +61,7 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
             
             var CamSettings = SettingsManager.Instance.settings_camera;
             var ind = (int)Math.Round((double)(HeightCoordinate * CamSettings.WidthImage + WidthCoordinate));
-            if (ind >= Image.Length - 1)
+            if (ind >= Image.Length)
             {
                 return;
             }

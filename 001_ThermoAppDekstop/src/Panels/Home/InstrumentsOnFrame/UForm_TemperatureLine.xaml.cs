@@ -138,12 +138,14 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
         /// Places the line so that its ends sit on (x1,y1) and (x2,y2). The box is grown by one
         /// handle size and shifted by half of it, so the handle centres land on the points.
         /// Example: x1 = 10, x2 = 50 gives width 40 + 19 = 59 and left 10 - 9.5 = 0.5. Size is set
-        /// before position because SetLeftCanvas clamps against the current Width.
+        /// before position because SetLeftCanvas clamps against the current Width. The size is set
+        /// directly, capped at the canvas, since SetWidth and SetHeight refuse to grow a box at an
+        /// edge, which only a drag needs.
         /// </summary>
         public void SetNewPointPositions(double x1, double y1, double x2, double y2)
         {
-            SetWidth(Math.Abs(x1 - x2) + GridForResize1.Width);
-            SetHeight(Math.Abs(y1 - y2) + GridForResize1.Height);
+            Width = Math.Min(Math.Abs(x1 - x2) + GridForResize1.Width, ((Canvas)Parent).ActualWidth);
+            Height = Math.Min(Math.Abs(y1 - y2) + GridForResize1.Height, ((Canvas)Parent).ActualHeight);
 
             SetLeftCanvas(Math.Min(x1, x2) - GridForResize1.Width / 2);
             SetTopCanvas(Math.Min(y1, y2) - GridForResize1.Height / 2);
@@ -595,15 +597,15 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
 
         /// <summary>
         /// Scans every line point once and keeps the first pixel that reaches the lowest and the
-        /// highest byte; later equal values do not move a marker. Starting at 255 and 0 means any
-        /// pixel replaces them. An empty sequence returns (255,0,0) and (0,0,0). Points are not
+        /// highest byte; later equal values do not move a marker. Starting at 256 and -1 means the
+        /// first pixel replaces both. An empty sequence returns (0,0,0) and (255,0,0). Points are not
         /// range-checked, so each one must already lie inside the field, or the pointer reads
         /// outside the array.
         /// </summary>
         private unsafe ((byte minVal, int x, int y) minMath, (byte maxVal, int x, int y) maxMath) FindMinMaxValuesUnsafe(IEnumerable<(int x, int y)> linePoints, byte[] field, int width)
         {
-            byte minVal = 255;
-            byte maxVal = 0;
+            int minVal = 256;
+            int maxVal = -1;
             (int x, int y) minPoint = (0, 0);
             (int x, int y) maxPoint = (0, 0);
 
@@ -629,7 +631,7 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
                     }
                 }
             }
-            return ((minVal, minPoint.x, minPoint.y), (maxVal, maxPoint.x, maxPoint.y));
+            return (((byte)minVal, minPoint.x, minPoint.y), ((byte)maxVal, maxPoint.x, maxPoint.y));
         }
 
         /// <summary>

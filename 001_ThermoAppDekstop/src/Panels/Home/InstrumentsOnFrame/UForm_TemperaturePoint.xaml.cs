@@ -308,7 +308,7 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
             // This is a row-major index into the frame: row HeightCoordinate, column
             // WidthCoordinate.
             var ind = (int)Math.Round((double)(HeightCoordinate * CamSettings.WidthImage + WidthCoordinate));
-            if (ind >= Image.Length - 1)
+            if (ind >= Image.Length)
             {
                 return;
             }

@@ -132,6 +132,7 @@ namespace ThermoAppDekstop.Panels.Home.Parametrs
 
             // Escape, or leaving focus without Enter, discards the edit.
             if (ChangeParametrs is false) { textBox.Text = StartText; return; }
+            ChangeParametrs = false;
 
             double value = 0;
 

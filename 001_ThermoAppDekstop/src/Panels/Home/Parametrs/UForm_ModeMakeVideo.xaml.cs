@@ -255,7 +255,7 @@ namespace ThermoAppDekstop.Panels.Home.Parametrs
             int _NewWidth, _NewHeight;
 
             // Создаём изображение из Rgba массива байт
-            SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgba32> image = THelperWithImages.CreateImageFromRgbaArray(
+            using SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgba32> image = THelperWithImages.CreateImageFromRgbaArray(
                 THelperWithImages.UseGradientToImage(
                     THelperWithImages.RotateImage(ImageBytes, Width, Height, 90,out _NewWidth,out _NewHeight), SettingsManager.Instance.settings_camera.SelectedPalette, _NewWidth, _NewHeight),
                 _NewWidth,
@@ -291,7 +291,7 @@ namespace ThermoAppDekstop.Panels.Home.Parametrs
                 BmpBitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmapImage));
                 enc.Save(outStream);
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
+                using System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
 
                 // A GDI Bitmap built from a stream needs that stream to stay open. Copying it into
                 // a new Bitmap detaches it before the using block disposes outStream.

@@ -142,6 +142,8 @@ namespace ThermoAppDekstop.Panels.Home.Parametrs
                 textBox.Text = StartText;
                 return;
             }
+            // The Enter that committed this edit counts only once.
+            ChangeParametrs = false;
 
             double number = 0;
             if (Double.TryParse(textBox.Text, out number))

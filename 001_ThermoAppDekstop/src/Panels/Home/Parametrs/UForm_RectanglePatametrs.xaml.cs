@@ -137,6 +137,8 @@ namespace ThermoAppDekstop.Panels.Home.Parametrs
                 textBox.Text = StartText;
                 return;
             }
+            // The Enter that committed this edit counts only once.
+            ChangeParametrs = false;
 
             double number = 0;
             // Normalises the parsed text, for example "007" becomes "7". If the text does not
