@@ -134,8 +134,9 @@ namespace ThermoAppDekstop.Pages.Device
             Automatic_shutter_mode.Content = LocalizationResource.Automatic_shutter_mode + ": ";
 
 
-            // The values follow the actual state, in the new language.
-            UpdateValues();
+            Value_Automatic_shutter_mode.Content = SettingsManager.Instance.settings.Calibration_AutoShutterMode ? LocalizationResource.On : LocalizationResource.Off;
+            Value_Gain_mode.Content = SettingsManager.Instance.settings.Calibration_GainMode ? LocalizationResource.On : LocalizationResource.Off;
+            Value_Condition.Content = App.uSBCaptureService.IsStart ? LocalizationResource.Connected : LocalizationResource.Unconnected;
             Label_COMPortsAndDevices.Content = LocalizationResource.COMPortsAndDevices;
         }
         private void UpdateValues()
