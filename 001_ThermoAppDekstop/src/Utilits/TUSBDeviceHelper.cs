@@ -7,8 +7,8 @@ namespace ThermoAppDekstop.Utilits
     public class TUSBDeviceHelper
     {
         /// <summary>
-        /// Splits a Windows device instance ID of the form USB\VID_x&amp;PID_y\instance. Every
-        /// output stays null unless the ID is USB with exactly three parts.
+        /// Splits a Windows device instance ID of the form USB\VID_x&amp;PID_y\instance. Any other
+        /// ID comes back whole in MI, with PID and VID null, so it matches only itself.
         /// </summary>
         public static void GetUSBDeviceIDParts(string DeviceID, out string PID, out string VID, out string MI)
         {
@@ -30,6 +30,7 @@ namespace ThermoAppDekstop.Utilits
             // Not USB device
             if (splitted.Length != 3 || splitted[0] != "USB")
             {
+                MI = DeviceID;
                 return;
             }
 
@@ -85,8 +86,8 @@ namespace ThermoAppDekstop.Utilits
             foreach (var s in SerialPorts)
             {
 
-                // Non-USB ports end up with all-null parts, so they are matched by their full
-                // device ID instead.
+                // Non-USB ports carry their full device ID in MI, so they match only their own
+                // entity.
                 GetUSBDeviceIDParts(s.Properties["PNPDeviceID"].Value.ToString(), out string sPID, out string sVID, out string sMI);
 
                 foreach (var p in PnPEntities)
@@ -97,7 +98,7 @@ namespace ThermoAppDekstop.Utilits
 
                         // Only the first match is taken for each port. Two ports with the same
                         // DeviceID would make Add throw.
-                        if (pPID == sPID && pVID == sVID && pMI == sMI && (sVID != null || p.Properties["DeviceID"].Value.ToString() == s.Properties["PNPDeviceID"].Value.ToString()))
+                        if (pPID == sPID && pVID == sVID && pMI == sMI)
                         {
                             result.Add(s.Properties["DeviceID"].Value.ToString(), p.Properties["Name"].Value.ToString());
                             break;
@@ -137,7 +138,7 @@ namespace ThermoAppDekstop.Utilits
                     {
                         GetUSBDeviceIDParts(s.Properties["PNPDeviceID"].Value.ToString(), out string sPID, out string sVID, out string sMI);
 
-                        if (pPID == sPID && pVID == sVID && pMI == sMI && (sVID != null || p.Properties["DeviceID"].Value.ToString() == s.Properties["PNPDeviceID"].Value.ToString()) && s.Properties["DeviceID"].Value != null)
+                        if (pPID == sPID && pVID == sVID && pMI == sMI && s.Properties["DeviceID"].Value != null)
                         {
                             portByName = s.Properties["DeviceID"].Value.ToString();
                             break;
@@ -176,7 +177,7 @@ namespace ThermoAppDekstop.Utilits
                     {
                         GetUSBDeviceIDParts(p.Properties["DeviceID"].Value.ToString(), out string pPID, out string pVID, out string pMI);
 
-                        if (pPID == sPID && pVID == sVID && pMI == sMI && (sVID != null || p.Properties["DeviceID"].Value.ToString() == s.Properties["PNPDeviceID"].Value.ToString()) && p.Properties["Name"].Value != null)
+                        if (pPID == sPID && pVID == sVID && pMI == sMI && p.Properties["Name"].Value != null)
                         {
                             nameByPort = p.Properties["Name"].Value.ToString();
                             break;
