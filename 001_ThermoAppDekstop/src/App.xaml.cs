@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows;
 using System.Globalization;
 using ThermoAppDekstop.Services;
-using ThermoAppDekstop;
 
 namespace ThermoAppDekstop
 {
@@ -51,7 +50,7 @@ namespace ThermoAppDekstop
             Thread.CurrentThread.CurrentCulture = culture;
             CultureInfo.CurrentCulture = culture;
             CultureInfo.CurrentUICulture = culture;
-            CurrentPerformanceQuality = (int)SettingsManager.Instance.settings.CurrentPerformanceQuality;
+            CurrentPerformanceQuality = SettingsManager.Instance.settings.CurrentPerformanceQuality;
         }
 
         public static void OnStart()
@@ -82,7 +81,7 @@ namespace ThermoAppDekstop
             App.ThermalConfig.TPD_PROP_TAU = (UInt16)Convert.ToInt16(SettingsManager.Instance.settings.Calibration_TransparencyAtmosphere * 16384);
             App.ThermalConfig.TPD_PROP_GAIN_SEL = (UInt16)Convert.ToInt16(SettingsManager.Instance.settings.Calibration_GainMode == true ? 1 : 0);
             App.ThermalConfig.SHUTTER_PROP_SWITCH = (UInt16)Convert.ToInt16(SettingsManager.Instance.settings.Calibration_AutoShutterMode == true ? 1 : 0);
-            CurrentPerformanceQuality = (int)SettingsManager.Instance.settings.CurrentPerformanceQuality;
+            CurrentPerformanceQuality = SettingsManager.Instance.settings.CurrentPerformanceQuality;
             // Quality 1 selects ULAW and 0 selects AGC. Any other value leaves the compression
             // method as it was.
             if (CurrentPerformanceQuality == 1)

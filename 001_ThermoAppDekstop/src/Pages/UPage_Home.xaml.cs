@@ -75,9 +75,9 @@ namespace ThermoAppDekstop.Pages
             var canvas = CameraFrame.Canvas_InstrumentsOnFrame;
             // ColdPoint and HotPoint come from the shared settings singleton and may already sit
             // on a canvas from an earlier page instance, so they are added only when missing.
-            if (CameraFrame.Canvas_InstrumentsOnFrame.Children.IndexOf((UIElement)ColdPoint) < 0)
+            if (CameraFrame.Canvas_InstrumentsOnFrame.Children.IndexOf(ColdPoint) < 0)
                 canvas.Children.Add(ColdPoint);
-            if (CameraFrame.Canvas_InstrumentsOnFrame.Children.IndexOf((UIElement)HotPoint) < 0)
+            if (CameraFrame.Canvas_InstrumentsOnFrame.Children.IndexOf(HotPoint) < 0)
                 canvas.Children.Add(HotPoint);
             VisibleMaxMinPoints();
 
@@ -152,31 +152,31 @@ namespace ThermoAppDekstop.Pages
             
             foreach (var el in ElementsOnFrame)
             {
-                if (el is UForm_RectangleRegion Region1)
+                if (el is UForm_RectangleRegion rectangle)
                 {
-                    Region1.GetTemperature(Image, (float)canvas.ActualWidth, (float)canvas.ActualHeight, input_temp_min, input_temp_max);
+                    rectangle.GetTemperature(Image, (float)canvas.ActualWidth, (float)canvas.ActualHeight, input_temp_min, input_temp_max);
                     if (el == SelectedElement)
-                        Parametrs.RectangleParametrs.SetTemperature(Region1);
+                        Parametrs.RectangleParametrs.SetTemperature(rectangle);
                 }
-                else if (el is UForm_TemperatureLine Line1)
+                else if (el is UForm_TemperatureLine line)
                 {
-                    Line1.GetTemperature(Image, (float)canvas.ActualWidth, (float)canvas.ActualHeight, input_temp_min, input_temp_max);
+                    line.GetTemperature(Image, (float)canvas.ActualWidth, (float)canvas.ActualHeight, input_temp_min, input_temp_max);
                     if (el == SelectedElement)
-                        Parametrs.LineParametrs.SetTemperature(Line1);
+                        Parametrs.LineParametrs.SetTemperature(line);
                 }
-                else if (el is UForm_CircleRegion Region2)
+                else if (el is UForm_CircleRegion circle)
                 {
-                    Region2.GetTemperature(Image, (float)canvas.ActualWidth, (float)canvas.ActualHeight, input_temp_min, input_temp_max);
+                    circle.GetTemperature(Image, (float)canvas.ActualWidth, (float)canvas.ActualHeight, input_temp_min, input_temp_max);
                     if (el == SelectedElement)
-                        Parametrs.CircleParametrs.SetTemperature(Region2);
+                        Parametrs.CircleParametrs.SetTemperature(circle);
                 }
-                else if (el is UForm_TemperaturePoint Point1)
+                else if (el is UForm_TemperaturePoint point)
                 {
                     // The point tool takes its arguments in a different order from the other
                     // tools: min, image, span, then width and height.
-                    Point1.GetTemperature(input_temp_min, Image, input_temp_max, (float)canvas.ActualWidth, (float)canvas.ActualHeight);
+                    point.GetTemperature(input_temp_min, Image, input_temp_max, (float)canvas.ActualWidth, (float)canvas.ActualHeight);
                     if (el == SelectedElement)
-                        Parametrs.PointParametrs.SetTemperature(Point1);
+                        Parametrs.PointParametrs.SetTemperature(point);
                 }
             }
         }
@@ -279,7 +279,7 @@ namespace ThermoAppDekstop.Pages
                 // later) is ignored entirely after the other buttons have already been unchecked.
                 nameButton = (EButtonsToParametrs)Enum.Parse(typeof(EButtonsToParametrs), NameButton);
             }
-            catch (Exception _)
+            catch (Exception)
             {
                 return;
             }
@@ -360,7 +360,7 @@ namespace ThermoAppDekstop.Pages
 
             // The list box shows names, so lookup is by InstrumentName; names are unique per type
             // because of the numbering in CreateNewInstrumnent.
-            int indexSelected = ((Parametrs.DeleteParametrs.ListBox_ElementsOnFrame.Items as CollectionView).IndexOf(SelectedElement.InstrumentName));
+            int indexSelected = Parametrs.DeleteParametrs.ListBox_ElementsOnFrame.Items.IndexOf(SelectedElement.InstrumentName);
             Parametrs.DeleteParametrs.ListBox_ElementsOnFrame.SelectedIndex = indexSelected;
         }
 
@@ -461,16 +461,16 @@ namespace ThermoAppDekstop.Pages
             // rectangle reuse that name.
             int index = 1;
             if (NewInstrumnent is UForm_RectangleRegion)
-                while (ElementsOnFrame.FindIndex(x => x.InstrumentName == (LocalizationResource.Rectangle + " " + index.ToString()).ToString()) != -1)
+                while (ElementsOnFrame.FindIndex(x => x.InstrumentName == LocalizationResource.Rectangle + " " + index.ToString()) != -1)
                     index++;
             else if (NewInstrumnent is UForm_TemperatureLine)
-                while (ElementsOnFrame.FindIndex(x => x.InstrumentName == (LocalizationResource.Line + " " + index.ToString()).ToString()) != -1)
+                while (ElementsOnFrame.FindIndex(x => x.InstrumentName == LocalizationResource.Line + " " + index.ToString()) != -1)
                     index++;
             else if (NewInstrumnent is UForm_CircleRegion)
-                while (ElementsOnFrame.FindIndex(x => x.InstrumentName == (LocalizationResource.Circle + " " + index.ToString()).ToString()) != -1)
+                while (ElementsOnFrame.FindIndex(x => x.InstrumentName == LocalizationResource.Circle + " " + index.ToString()) != -1)
                     index++;
             else if (NewInstrumnent is UForm_TemperaturePoint)
-                while (ElementsOnFrame.FindIndex(x => x.InstrumentName == (LocalizationResource.Point + " " + index.ToString()).ToString()) != -1)
+                while (ElementsOnFrame.FindIndex(x => x.InstrumentName == LocalizationResource.Point + " " + index.ToString()) != -1)
                     index++;
 
             if (NewInstrumnent is UForm_RectangleRegion)
@@ -505,36 +505,36 @@ namespace ThermoAppDekstop.Pages
 
             var selected = SelectedElement;
 
-            if (selected is UForm_RectangleRegion Region1)
+            if (selected is UForm_RectangleRegion rectangle)
             {
                 var rectForm = Parametrs.RectangleParametrs;
                 rectForm.InstrumentForRedating = null;
 
-                CameraFrame.Canvas_InstrumentsOnFrame.Children.Remove(Region1);
+                CameraFrame.Canvas_InstrumentsOnFrame.Children.Remove(rectangle);
                 rectForm.IsParametrsVisible = false;
             }
-            else if (selected is UForm_TemperatureLine Line1)
+            else if (selected is UForm_TemperatureLine line)
             {
                 var LineForm = Parametrs.LineParametrs;
                 LineForm.InstrumentForRedating = null;
 
-                CameraFrame.Canvas_InstrumentsOnFrame.Children.Remove(Line1);
+                CameraFrame.Canvas_InstrumentsOnFrame.Children.Remove(line);
                 LineForm.IsParametrsVisible = false;
             }
-            else if (selected is UForm_CircleRegion Region2)
+            else if (selected is UForm_CircleRegion circle)
             {
                 var CircleForm = Parametrs.CircleParametrs;
                 CircleForm.InstrumentForRedating = null;
 
-                CameraFrame.Canvas_InstrumentsOnFrame.Children.Remove(Region2);
+                CameraFrame.Canvas_InstrumentsOnFrame.Children.Remove(circle);
                 CircleForm.IsParametrsVisible = false;
             }
-            else if (selected is UForm_TemperaturePoint Point2)
+            else if (selected is UForm_TemperaturePoint point)
             {
                 var PointForm = Parametrs.PointParametrs;
                 PointForm.InstrumentForRedating = null;
 
-                CameraFrame.Canvas_InstrumentsOnFrame.Children.Remove(Point2);
+                CameraFrame.Canvas_InstrumentsOnFrame.Children.Remove(point);
                 PointForm.IsParametrsVisible = false;
             }
 

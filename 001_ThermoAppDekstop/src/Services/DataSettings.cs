@@ -209,7 +209,7 @@ namespace ThermoAppDekstop.Services
         public float Calibration_Distance
         {
             // The default distance is 0.25.
-            get { return SettingsManager.Instance.Get<float>(nameof(Calibration_Distance), 00 + 0.25f); }
+            get { return SettingsManager.Instance.Get<float>(nameof(Calibration_Distance), 0.25f); }
             set { SettingsManager.Instance.Set<float>(nameof(Calibration_Distance), value); }
         }
         /// <summary>
@@ -237,7 +237,7 @@ namespace ThermoAppDekstop.Services
         public float Calibration_CoeffRadiation
         {
             // The default is 1.
-            get { return SettingsManager.Instance.Get<float>(nameof(Calibration_CoeffRadiation), 00 + 1f); }
+            get { return SettingsManager.Instance.Get<float>(nameof(Calibration_CoeffRadiation), 1f); }
             set { SettingsManager.Instance.Set<float>(nameof(Calibration_CoeffRadiation), value); }
         }
         /// <summary>
@@ -245,7 +245,7 @@ namespace ThermoAppDekstop.Services
         /// </summary>
         public float Calibration_TransparencyAtmosphere
         {
-            get { return SettingsManager.Instance.Get<float>(nameof(Calibration_TransparencyAtmosphere), 00 + 1f); }
+            get { return SettingsManager.Instance.Get<float>(nameof(Calibration_TransparencyAtmosphere), 1f); }
             set { SettingsManager.Instance.Set<float>(nameof(Calibration_TransparencyAtmosphere), value); }
         }
 
@@ -333,7 +333,7 @@ namespace ThermoAppDekstop.Services
 
                 return t;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Unreadable JSON also falls back to the defaults; the exception itself is
                 // discarded.

@@ -1,4 +1,3 @@
-using MediaFoundation.Misc;
 using System.Linq;
 using ThermoAppDekstop.Panels.Home.InstrumentsOnFrame;
 

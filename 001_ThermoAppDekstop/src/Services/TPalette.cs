@@ -126,7 +126,7 @@ namespace ThermoAppDekstop.Services
         /// Makes one GradientStop per pixel, in row order. Alpha is read but not used; FromRgb
         /// makes the stops opaque.
         /// </summary>
-        public static List<GradientStop> palettePoints(byte[] rgbaValues, int width, int height)
+        public static List<GradientStop> CreateGradientStops(byte[] rgbaValues, int width, int height)
         {
             List<GradientStop> gradientStops = new List<GradientStop>();
 

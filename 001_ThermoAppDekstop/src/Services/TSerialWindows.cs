@@ -109,12 +109,12 @@ namespace ThermoAppDekstop.Services
                     return false;
                 }
             }
-            catch (System.IO.IOException ex)
+            catch (System.IO.IOException)
             {
                 return false;
             }
             // The port is held by another program.
-            catch (UnauthorizedAccessException ex)
+            catch (UnauthorizedAccessException)
             {
                 return false;
             }
@@ -157,7 +157,7 @@ namespace ThermoAppDekstop.Services
             {
                 Serial.Write(text);
             }
-            catch (TimeoutException EX)
+            catch (TimeoutException)
             {
 
             }
@@ -173,11 +173,11 @@ namespace ThermoAppDekstop.Services
             }
             // A broken port is not written again; the next read fails the same way and the read
             // loop reopens the port.
-            catch (System.IO.IOException EX)
+            catch (System.IO.IOException)
             {
                 return;
             }
-            catch (TimeoutException EX)
+            catch (TimeoutException)
             {
 
             }

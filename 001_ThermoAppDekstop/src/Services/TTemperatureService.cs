@@ -63,8 +63,8 @@ namespace ThermoAppDekstop.Services
                 ChangeTemperatureInterface();
             }));
                       
-            SettingsManager.Instance.settings_camera.ColdPosition = ((float)this.minTemp.X, (float)this.minTemp.Y);
-            SettingsManager.Instance.settings_camera.HotPosition = ((float)this.maxTemp.X, (float)this.maxTemp.Y);
+            SettingsManager.Instance.settings_camera.ColdPosition = (this.minTemp.X, this.minTemp.Y);
+            SettingsManager.Instance.settings_camera.HotPosition = (this.maxTemp.X, this.maxTemp.Y);
 
             SettingsManager.Instance.settings_camera.ColdTemp = this.minTemp.Temperature;
             SettingsManager.Instance.settings_camera.HotTemp = this.maxTemp.Temperature;
@@ -101,8 +101,8 @@ namespace ThermoAppDekstop.Services
                 (float Temperature, int X, int Y) minTemp)
             ChangeMaxMinTemperature(byte[] imageBytes)
         {
-            float xTemp = App.uSBCaptureService.ThermalData_Max.Temperature;
-            float nTemp = App.uSBCaptureService.ThermalData_Min.Temperature;
+            float maxTemperature = App.uSBCaptureService.ThermalData_Max.Temperature;
+            float minTemperature = App.uSBCaptureService.ThermalData_Min.Temperature;
 
             // Итерируем по длинне пикселей (В случае четырехканального RGBA )
             //Старшие байты определяют температуру в градусах Цельсия. 
@@ -112,47 +112,47 @@ namespace ThermoAppDekstop.Services
 
             // tmax – значение старшего байта ближе к значению 255 16-х кода RGB-триады.
             // tmin – значение старшего байта ближе к значению 00  16-х кода RGB-триады.             
-            byte xColor = 255;
-            byte nColor = 0;
+            byte lowestByte = 255;
+            byte highestByte = 0;
 
-            int xColorByteIndex = 0;
-            int nColorByteIndex = 0;
+            int maxIndex = 0;
+            int minIndex = 0;
 
             for (int i = 0; i < imageBytes.Length; i += 4)
             {
                 // A new minimum is still compared for the maximum, so the first pixel counts too.
-                if (imageBytes[i] < xColor)
+                if (imageBytes[i] < lowestByte)
                 {
-                    xColor = imageBytes[i];
-                    nColorByteIndex = i;
+                    lowestByte = imageBytes[i];
+                    minIndex = i;
                 }
 
-                if (imageBytes[i] > nColor)
+                if (imageBytes[i] > highestByte)
                 {
-                    nColor = imageBytes[i];
-                    xColorByteIndex = i;
+                    highestByte = imageBytes[i];
+                    maxIndex = i;
                     continue;
                 }
             }
 
             // Byte index to pixel index: byte 2052 is pixel 513.
-            xColorByteIndex = xColorByteIndex / 4;
-            nColorByteIndex = nColorByteIndex / 4;
+            maxIndex = maxIndex / 4;
+            minIndex = minIndex / 4;
 
             // Row = pixel / width and column = remainder, so with width 256 pixel 513 gives row 2,
             // column 1. The tuple then stores (temp, column, row), so X is the column.
-            int xTemp_xPosition = (int)(xColorByteIndex / SettingsManager.Instance.settings_camera.WidthImage);
-            int xTemp_yPosition = xColorByteIndex - xTemp_xPosition * (int)SettingsManager.Instance.settings_camera.WidthImage;
+            int maxRow = (int)(maxIndex / SettingsManager.Instance.settings_camera.WidthImage);
+            int maxColumn = maxIndex - maxRow * (int)SettingsManager.Instance.settings_camera.WidthImage;
 
-            int nTemp_xPosition = (int)(nColorByteIndex / SettingsManager.Instance.settings_camera.WidthImage);
-            int nTemp_yPosition = nColorByteIndex - nTemp_xPosition * (int)SettingsManager.Instance.settings_camera.WidthImage;
+            int minRow = (int)(minIndex / SettingsManager.Instance.settings_camera.WidthImage);
+            int minColumn = minIndex - minRow * (int)SettingsManager.Instance.settings_camera.WidthImage;
 
-            var xTemp_xy = (xTemp, xTemp_yPosition, xTemp_xPosition);
-            var nTemp_xy = (nTemp, nTemp_yPosition, nTemp_xPosition);
+            var maxPoint = (maxTemperature, maxColumn, maxRow);
+            var minPoint = (minTemperature, minColumn, minRow);
 
             return (
-                maxTemp: xTemp_xy,
-                minTemp: nTemp_xy
+                maxTemp: maxPoint,
+                minTemp: minPoint
             );
         }
 
@@ -191,7 +191,7 @@ namespace ThermoAppDekstop.Services
                 for (int i = 255 - index; i < 255 + 1; i++)
                 {
                     newGradientArray[i * 4 + 0] = palleteArray[(255 - index) * 4 + 0];
-                    newGradientArray[i * 4 + 1] = palleteArray[(255 - index) * 4 + 1]; ;
+                    newGradientArray[i * 4 + 1] = palleteArray[(255 - index) * 4 + 1];
                     newGradientArray[i * 4 + 2] = palleteArray[(255 - index) * 4 + 2];
                     newGradientArray[i * 4 + 3] = palleteArray[(255 - index) * 4 + 3];
                 }
@@ -221,7 +221,7 @@ namespace ThermoAppDekstop.Services
                 // the UI thread.
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                 {
-                    thermoCamera.PaletteScale.UpdateGradientLine(TPaletteHelper.palettePoints(newGradientArray, 256, 1));
+                    thermoCamera.PaletteScale.UpdateGradientLine(TPaletteHelper.CreateGradientStops(newGradientArray, 256, 1));
                 }));
             }
 
@@ -261,7 +261,7 @@ namespace ThermoAppDekstop.Services
                     audioPlayer.Stop();
                 }
             }
-            catch (Exception EX)
+            catch (Exception)
             {
 
             }

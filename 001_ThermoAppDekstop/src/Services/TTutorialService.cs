@@ -1,4 +1,3 @@
-using MediaFoundation;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows.Controls;

@@ -401,7 +401,7 @@ namespace ThermoAppDekstop.Services
             // Reverses row order using Stride as the row length: GDI+ rows run top-down, while
             // RGB32 in Media Foundation is read bottom-up, so without the flip the video comes out
             // upside down.
-            videoFrameBuffer = ByteArrayHelp(videoFrameBuffer, BitmapLocked.Stride, BitmapLocked.Height);
+            videoFrameBuffer = FlipRows(videoFrameBuffer, BitmapLocked.Stride, BitmapLocked.Height);
 
             // Блокируем буфер IMF для прямой записи и устанавливаем указатель pData в начало буфера
             if (Succeeded(hr))
@@ -491,7 +491,7 @@ namespace ThermoAppDekstop.Services
         /// Row swap over width x height bytes: each row h takes source row height - 1 - h, one byte
         /// at a time.
         /// </summary>
-        public byte[] ByteArrayHelp(byte[]bytearray, int width, int height)
+        public byte[] FlipRows(byte[]bytearray, int width, int height)
         {
             byte[] destbase = new byte[bytearray.Length];
             for(int h = 0; h < height; h++)

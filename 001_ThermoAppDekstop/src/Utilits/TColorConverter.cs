@@ -47,15 +47,15 @@ namespace ThermoAppDekstop.Utilits
                 // For pure red (255, 0, 0) the red branch gives H = 0.
                 if (r == max)
                 {
-                    H = (float)(g - b) / (float)delta;
+                    H = (float)(g - b) / delta;
                 }
                 else if (g == max)
                 {
-                    H = 2 + (float)(b - r) / (float)delta;
+                    H = 2 + (float)(b - r) / delta;
                 }
                 else if (b == max)
                 {
-                    H = 4 + (float)(r - g) / (float)delta;
+                    H = 4 + (float)(r - g) / delta;
                 }
 
                 H = H * 60;

@@ -266,7 +266,7 @@ namespace ThermoAppDekstop.Panels.Home
                     Thread.Sleep(64);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }

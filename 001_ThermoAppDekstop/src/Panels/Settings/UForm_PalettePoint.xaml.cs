@@ -4,12 +4,11 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using ThermoAppDekstop.Services;
 using ThermoAppDekstop.Utilits;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace ThermoAppDekstop.Panels.Settings
 {
     /// <summary>
-    /// Логика взаимодействия для UForm_PaletteConstructor.xaml
+    /// Логика взаимодействия для UForm_PalettePoint.xaml
     /// </summary>
     public partial class UForm_PalettePoint : UserControl, INotifyPropertyChanged
     {

@@ -2,7 +2,6 @@ using OpenTK.Graphics.OpenGL4;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Text;
 using System.Threading.Tasks;
 using ThermoAppPC.Models;
 using static ThermoAppPC.Models.TGradient;
@@ -200,12 +199,10 @@ namespace ThermoAppPC.OpenGL
                 GL.GetProgram(shaderProgram, GetProgramParameterName.InfoLogLength, out infoLength);
                 if (infoLength > 0)
                 {
-                    // The StringBuilder only yields an empty string; GetProgramInfoLog fills the
-                    // out string itself.
-                    string info = new StringBuilder(infoLength).ToString();
+                    string info;
                     GL.GetProgramInfoLog(shaderProgram, infoLength, out infoLength, out info);
 
-                    Console.Write("GL4: {0}", $"Couldn't link shaderProgram: {info.ToString()}");
+                    Console.Write("GL4: {0}", $"Couldn't link shaderProgram: {info}");
                 }
                 GL.DeleteProgram(shaderProgram);
                 throw new InvalidOperationException("Unable to link shaderProgram");
@@ -297,7 +294,7 @@ namespace ThermoAppPC.OpenGL
                 var infoLength = 0;
                 GL.GetShader(shader, ShaderParameter.InfoLogLength, out infoLength);
 
-                var info = new StringBuilder().ToString();
+                var info = string.Empty;
 
                 if (infoLength > 0)
                 {
@@ -309,7 +306,7 @@ namespace ThermoAppPC.OpenGL
                 GL.DeleteShader(shader);
 
                 throw new InvalidOperationException(
-                   $"Unable to compile shader of type: {type.ToString()}. Log: {info}");
+                   $"Unable to compile shader of type: {type}. Log: {info}");
             }
 
             return shader;
@@ -359,9 +356,9 @@ namespace ThermoAppPC.OpenGL
                 {
                     int index = (y * width + x) * 4;
                     buffer[index++] = (byte)((x) % 255);
-                    buffer[index++] = (byte)255;
-                    buffer[index++] = (byte)(0);
-                    buffer[index++] = (byte)255;
+                    buffer[index++] = 255;
+                    buffer[index++] = 0;
+                    buffer[index++] = 255;
                 }
             });
 

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using static System.Net.Mime.MediaTypeNames;
 using ThermoAppDekstop.Services;
 
 namespace ThermoAppDekstop.Pages.Settings.SettingsPages
@@ -53,13 +52,13 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
 
         /// <summary>
         /// These limits are in Kelvin, matching the stored reflection and air temperatures.
-        /// HighLimit1 applies when gain mode is on, and HighLimit2 when it is off.
+        /// HighLimitGainOn applies when gain mode is on, and HighLimitGainOff when it is off.
         /// </summary>
         private int LowLimit = 230;
 
-        private int HighLimit1 = 500;
+        private int HighLimitGainOn = 500;
 
-        private int HighLimit2 = 900;
+        private int HighLimitGainOff = 900;
 
         //------события---------------
         public void MakeEvents()
@@ -102,9 +101,9 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
             // This builds the range text shown under the reflection and air labels. It converts
             // the Kelvin limits to the current scale and rounds them to whole degrees.
             if (SettingsManager.Instance.settings.Calibration_GainMode == true)
-            { input = LocalizationResource.From + " " + (int)Math.Round(GetTemperature(LowLimit)) + " " + LocalizationResource.to +" "+ (int)Math.Round(GetTemperature(HighLimit1)); }
+            { input = LocalizationResource.From + " " + (int)Math.Round(GetTemperature(LowLimit)) + " " + LocalizationResource.to +" "+ (int)Math.Round(GetTemperature(HighLimitGainOn)); }
             else
-            { input = LocalizationResource.From + " " + (int)Math.Round(GetTemperature(LowLimit)) + " " + LocalizationResource.to +" "+ (int)Math.Round(GetTemperature(HighLimit2)); }
+            { input = LocalizationResource.From + " " + (int)Math.Round(GetTemperature(LowLimit)) + " " + LocalizationResource.to +" "+ (int)Math.Round(GetTemperature(HighLimitGainOff)); }
 
             return input;
         }
@@ -248,16 +247,16 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
                 if (newTR < LowLimit)
                     newTR = LowLimit;
 
-                if (newTR > HighLimit1)
-                    newTR = HighLimit1;
+                if (newTR > HighLimitGainOn)
+                    newTR = HighLimitGainOn;
             }
             else
             {
                 if (newTR < LowLimit)
                     newTR = LowLimit;
 
-                if (newTR > HighLimit2)
-                    newTR = HighLimit2;
+                if (newTR > HighLimitGainOff)
+                    newTR = HighLimitGainOff;
             }
 
             // The clamped value is saved first and then echoed back to the box. The user therefore
@@ -289,16 +288,16 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
                 if (newTA < LowLimit)
                     newTA = LowLimit;
 
-                if (newTA > HighLimit1)
-                    newTA = HighLimit1;
+                if (newTA > HighLimitGainOn)
+                    newTA = HighLimitGainOn;
             }
             else
             {
                 if (newTA < LowLimit)
                     newTA = LowLimit;
 
-                if (newTA > HighLimit2)
-                    newTA = HighLimit2;
+                if (newTA > HighLimitGainOff)
+                    newTA = HighLimitGainOff;
             }
 
             SettingsManager.Instance.settings.Calibration_TemperatureAir = newTA;
@@ -335,7 +334,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
             // Emissivity goes to the camera as a fixed-point value where 1.0 equals 16384. For
             // example, 0.95 × 16384 = 15564.8, which is truncated to 15564. The clamp to 1 above
             // keeps the product at or below 16384, so it fits in a ushort.
-            App.ThermalConfig.TPD_PROP_EMS = (uint)(ushort)(delta * 16384);
+            App.ThermalConfig.TPD_PROP_EMS = (ushort)(delta * 16384);
             _ = Task.Run(() => App.uSBCaptureService.SetThermalConfigAsync(App.ThermalConfig));
         }
         //---------------------установить коэффициент передачи атмосферы --------------------------------
@@ -362,7 +361,7 @@ namespace ThermoAppDekstop.Pages.Settings.SettingsPages
 
             // Transmittance uses the same scale as emissivity: 1.0 equals 16384. For example, 0.8
             // gives 13107.2, which becomes 13107.
-            App.ThermalConfig.TPD_PROP_TAU = (uint)(ushort)(delta * 16384);
+            App.ThermalConfig.TPD_PROP_TAU = (ushort)(delta * 16384);
             _ = Task.Run(() => App.uSBCaptureService.SetThermalConfigAsync(App.ThermalConfig));
         }
 

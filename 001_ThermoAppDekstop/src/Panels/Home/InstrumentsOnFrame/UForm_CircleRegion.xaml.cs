@@ -267,7 +267,6 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
 
         public void ChangeWidth(double WidthChange, object sender = null)
         {
-            Canvas game = (Canvas)Parent;
             double newWidth = ActualWidth + WidthChange;
             SetWidth(newWidth, sender);
         }
@@ -506,8 +505,8 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
 
             // Инициализация минимального и максимального значений яркости
             // Starting outside 0..255 lets the first pixel inside the circle set both.
-            (float,int,int) minBrightness = (-1, 0, 0);
-            (float,int,int) maxBrightness = (256, 0, 0);
+            (float,int,int) maxBrightness = (-1, 0, 0);
+            (float,int,int) minBrightness = (256, 0, 0);
             unsafe
             { // Перебор квадрата, описанного вокруг окружности
                 // Pixels are read as one byte per pixel, row by row, with a stride of WidthImage.
@@ -528,15 +527,15 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
                                     byte byteValue = imagePtr[y * (int)SettingsManager.Instance.settings_camera.WidthImage + x];
 
                                     // Обновление минимального и максимального значений яркости
-                                    if (byteValue > minBrightness.Item1)
+                                    if (byteValue > maxBrightness.Item1)
                                     {
-                                        minBrightness = (byteValue, x, y);
+                                        maxBrightness = (byteValue, x, y);
                                     }
                                     // Strict comparisons keep the first pixel in scan order when
                                     // several pixels share the extreme value.
-                                    if (byteValue < maxBrightness.Item1)
+                                    if (byteValue < minBrightness.Item1)
                                     {
-                                        maxBrightness = (byteValue,x, y);
+                                        minBrightness = (byteValue,x, y);
                                     }
                                 }
                             }
@@ -544,8 +543,8 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
                     }
                 }
             }
-            (float, int, int) Min = (minTemp + Image[maxBrightness.Item3 * (int)SettingsManager.Instance.settings_camera.WidthImage + maxBrightness.Item2] * difference / 255, maxBrightness.Item2, maxBrightness.Item3);
-            (float, int, int) Max = (minTemp + Image[minBrightness.Item3 * (int)SettingsManager.Instance.settings_camera.WidthImage + minBrightness.Item2] * difference / 255, minBrightness.Item2, minBrightness.Item3);
+            (float, int, int) Min = (minTemp + Image[minBrightness.Item3 * (int)SettingsManager.Instance.settings_camera.WidthImage + minBrightness.Item2] * difference / 255, minBrightness.Item2, minBrightness.Item3);
+            (float, int, int) Max = (minTemp + Image[maxBrightness.Item3 * (int)SettingsManager.Instance.settings_camera.WidthImage + maxBrightness.Item2] * difference / 255, maxBrightness.Item2, maxBrightness.Item3);
             // Min carries the lowest-byte pixel and Max the highest. Their positions are image
             // coordinates, not canvas coordinates.
             ChangeMaxMinTemperature(Min, Max);

@@ -203,8 +203,8 @@ public partial class UForm_MinMaxTemperature : UserControl, INotifyPropertyChang
 
     public void TextAligment(double NewX, double NewY, Canvas ParentCanvas, UserControl? Element)
     {
-        bool flag = false;
-        bool flag2 = false;
+        bool nearBottom = false;
+        bool nearTop = false;
         // When the canvas is too small to hold 1.25 marker heights, the side is chosen from the
         // enclosing control's room inside its own canvas. Without an enclosing control no flip
         // happens.
@@ -217,26 +217,26 @@ public partial class UForm_MinMaxTemperature : UserControl, INotifyPropertyChang
                 double bottom = (Element.Parent as Canvas)!.ActualHeight - Element.ActualHeight - top;
                 if (top < 1.25 * ActualHeight)
                 {
-                    flag2 = true;
+                    nearTop = true;
                 }
                 else if (bottom < 1.25 * ActualHeight)
                 {
-                    flag = true;
+                    nearBottom = true;
                 }
             }
         }
         else if (NewY > ParentCanvas.ActualHeight - 1.25 * ActualHeight)
         {
-            flag = true;
+            nearBottom = true;
         }
         else if (NewY < 1.25 * ActualHeight)
         {
-            flag2 = true;
+            nearTop = true;
         }
 
         // A flip is applied only from the opposite layout, so repeated calls near the same edge
         // keep the current alignment and do not toggle.
-        if (flag)
+        if (nearBottom)
         {
             if (TempLabel.VerticalAlignment == VerticalAlignment.Bottom &&
                 CrossGrid.VerticalAlignment == VerticalAlignment.Top)
@@ -248,7 +248,7 @@ public partial class UForm_MinMaxTemperature : UserControl, INotifyPropertyChang
                 CrossGrid.VerticalAlignment = VerticalAlignment.Bottom;
             }
         }
-        else if (flag2 && TempLabel.VerticalAlignment == VerticalAlignment.Top &&
+        else if (nearTop && TempLabel.VerticalAlignment == VerticalAlignment.Top &&
                  CrossGrid.VerticalAlignment == VerticalAlignment.Bottom)
         {
             TempLabel.Margin = new(TempLabel.Margin.Left, 14, TempLabel.Margin.Right, 0);
@@ -256,8 +256,8 @@ public partial class UForm_MinMaxTemperature : UserControl, INotifyPropertyChang
             CrossGrid.VerticalAlignment = VerticalAlignment.Top;
         }
 
-        bool flag3 = false;
-        bool flag4 = false;
+        bool nearRight = false;
+        bool nearLeft = false;
         // Same rule as the vertical check, applied to width.
         if (ParentCanvas.ActualWidth < 1.25 * ActualWidth)
         {
@@ -268,24 +268,24 @@ public partial class UForm_MinMaxTemperature : UserControl, INotifyPropertyChang
                 double right = (Element.Parent as Canvas)!.ActualWidth - Element.ActualWidth - left;
                 if (left < 1.25 * ActualWidth)
                 {
-                    flag4 = true;
+                    nearLeft = true;
                 }
                 else if (right < 1.25 * ActualWidth)
                 {
-                    flag3 = true;
+                    nearRight = true;
                 }
             }
         }
         else if (NewX > ParentCanvas.ActualWidth - 1.25 * ActualWidth)
         {
-            flag3 = true;
+            nearRight = true;
         }
         else if (NewX < 1.25 * ActualWidth)
         {
-            flag4 = true;
+            nearLeft = true;
         }
 
-        if (flag3)
+        if (nearRight)
         {
             if (TempLabel.HorizontalAlignment == HorizontalAlignment.Right &&
                 CrossGrid.HorizontalAlignment == HorizontalAlignment.Left)
@@ -294,11 +294,11 @@ public partial class UForm_MinMaxTemperature : UserControl, INotifyPropertyChang
                 TempLabel.HorizontalAlignment = HorizontalAlignment.Left;
                 CrossGrid.HorizontalAlignment = HorizontalAlignment.Right;
                 // Returning here skips the left-edge check below, which is unreachable anyway once
-                // flag3 is set.
+                // nearRight is set.
                 return;
             }
         }
-        else if (flag4 && TempLabel.HorizontalAlignment == HorizontalAlignment.Left &&
+        else if (nearLeft && TempLabel.HorizontalAlignment == HorizontalAlignment.Left &&
             CrossGrid.HorizontalAlignment == HorizontalAlignment.Right)
         {
             TempLabel.Margin = new(14, TempLabel.Margin.Top, 0, TempLabel.Margin.Bottom);

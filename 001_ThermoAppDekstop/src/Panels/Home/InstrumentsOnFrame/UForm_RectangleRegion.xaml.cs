@@ -598,9 +598,9 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
             }
             // The temperature is read again from the stored coordinates, using the same linear
             // byte-to-degrees mapping as the single-pixel case.
-            var min1 = (minTemp + Image[minValues.CoordY * (int)SettingsManager.Instance.settings_camera.WidthImage + minValues.CoordX] * difference / 255, minValues.CoordX, minValues.CoordY);
-            var max1 = (minTemp + Image[maxValues.CoordY * (int)SettingsManager.Instance.settings_camera.WidthImage + maxValues.CoordX] * difference / 255, maxValues.CoordX, maxValues.CoordY);
-            ChangeMaxMinTemperature(min1, max1);
+            var coldest = (minTemp + Image[minValues.CoordY * (int)SettingsManager.Instance.settings_camera.WidthImage + minValues.CoordX] * difference / 255, minValues.CoordX, minValues.CoordY);
+            var hottest = (minTemp + Image[maxValues.CoordY * (int)SettingsManager.Instance.settings_camera.WidthImage + maxValues.CoordX] * difference / 255, maxValues.CoordX, maxValues.CoordY);
+            ChangeMaxMinTemperature(coldest, hottest);
         }
 
         /// <summary>

@@ -400,23 +400,23 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
             Canvas canvas = (Canvas)Parent;
             double top = Canvas.GetTop(this);
             double availableHeight = canvas.ActualHeight - this.ActualHeight - top;
-            bool check_1 = true, check_2 = true;
+            bool checkStartEdge = true, checkEndEdge = true;
             if (sender != null)
             {
                 var item = (Grid)((Thumb)sender).Parent;
                 switch (item.VerticalAlignment)
                 {
                     case VerticalAlignment.Top:
-                        check_2 = false;
+                        checkEndEdge = false;
                         break;
                     case VerticalAlignment.Bottom:
-                        check_1 = false;
+                        checkStartEdge = false;
                         break;
                 }
             }
-            if (top <= 0 && HeightChange > 0 && check_1) return;
+            if (top <= 0 && HeightChange > 0 && checkStartEdge) return;
             else
-            if (availableHeight <= 0 && HeightChange > 0 && check_2) return;
+            if (availableHeight <= 0 && HeightChange > 0 && checkEndEdge) return;
 
             double parentHeight = canvas.ActualHeight;
             if (NewHeight < 0)
@@ -432,23 +432,23 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
             Canvas canvas = (Canvas)Parent;
             double left = Canvas.GetLeft(this);
             double availableWidth = canvas.ActualWidth - this.ActualWidth - left;
-            bool check_1 = true, check_2 = true;
+            bool checkStartEdge = true, checkEndEdge = true;
             if (sender != null)
             {
                 var item = (Grid)((Thumb)sender).Parent;
                 switch (item.HorizontalAlignment)
                 {
                     case HorizontalAlignment.Left:
-                        check_2 = false;
+                        checkEndEdge = false;
                         break;
                     case HorizontalAlignment.Right:
-                        check_1 = false;
+                        checkStartEdge = false;
                         break;
                 }
             }
-            if (left <= 0 && WidthChange > 0 && check_1) return;
+            if (left <= 0 && WidthChange > 0 && checkStartEdge) return;
             else
-            if (availableWidth <= 0 && WidthChange > 0 && check_2) return;
+            if (availableWidth <= 0 && WidthChange > 0 && checkEndEdge) return;
 
             double parentWidth = canvas.ActualWidth;
             if (NewWidth < 0)

@@ -301,7 +301,7 @@ namespace ThermoAppDekstop.Panels.Home.Parametrs
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
 
             }
