@@ -91,21 +91,3 @@ namespace OpenTK.Graphics.OpenGL4
     public enum BufferUsageHint { StaticDraw = 0x88E4 }
     public enum VertexAttribPointerType { Float = 0x1406 }
 }
-
-namespace OpenTK.Graphics.OpenGL
-{
-    /// <summary>The compatibility-profile bindings: the app only imports them.</summary>
-    public static class GL
-    {
-    }
-}
-
-namespace OpenTK.Mathematics
-{
-    /// <summary>The app only imports this namespace.</summary>
-    public struct Vector2
-    {
-        public float X;
-        public float Y;
-    }
-}

@@ -197,7 +197,7 @@ namespace ThermoAppDekstop.Pages.Device
                 App.uSBCaptureService.Dispose();
                 Combobox_COMPortsAndDevices.IsEnabled = false;
                 // Background thread, so it does not keep the process alive at exit.
-                System.Threading.Thread thread = new System.Threading.Thread(() => { DeviceConnectingProccess(); }) { IsBackground = true, Name = "myThread" };
+                System.Threading.Thread thread = new System.Threading.Thread(() => { DeviceConnectingProccess(); }) { IsBackground = true, Name = "DeviceConnectingThread" };
                 thread.Start();
                 LoadingElement.Visibility = System.Windows.Visibility.Visible;
             }

@@ -1,4 +1,3 @@
-using OpenTK.Mathematics;
 using OpenTK.Wpf;
 using SixLabors.ImageSharp.Formats.Jpeg;
 using SixLabors.ImageSharp.PixelFormats;
@@ -17,7 +16,6 @@ using ThermoAppDekstop.OpenGL;
 using ThermoAppDekstop.Pages;
 using ThermoAppDekstop.Services;
 using ThermoAppPC.OpenGL;
-using static OpenTK.Graphics.OpenGL.GL;
 
 namespace ThermoAppDekstop.Panels.Home
 {
@@ -98,8 +96,8 @@ namespace ThermoAppDekstop.Panels.Home
 
         private static TFPSCounter fpsCounter;
 
-        private Thread myThread;
-        private CancellationTokenSource myThread_cts = new CancellationTokenSource();
+        private Thread previewThread;
+        private CancellationTokenSource previewThreadCts = new CancellationTokenSource();
 
         /// <summary>
         /// Minimum gap, in milliseconds, between a resume and the next pause of the capture
@@ -122,11 +120,11 @@ namespace ThermoAppDekstop.Panels.Home
         private void ThermoCamera_Loaded(object sender, RoutedEventArgs e)
         {
             StartCapturingVideo();
-            myThread_cts = new CancellationTokenSource();
-            myThread = new Thread(() => { SetImage(myThread_cts.Token); });
-            myThread.IsBackground = true;
-            myThread.Name = "myThread";
-            myThread.Start();
+            previewThreadCts = new CancellationTokenSource();
+            previewThread = new Thread(() => { SetImage(previewThreadCts.Token); });
+            previewThread.IsBackground = true;
+            previewThread.Name = "PreviewThread";
+            previewThread.Start();
         }
         private void ThermoCamera_Unloaded(object sender, RoutedEventArgs e)
         {
@@ -134,8 +132,8 @@ namespace ThermoAppDekstop.Panels.Home
             render.Cleanup();
             // The preview thread checks the token only after its current pass, so one more batch
             // of previews may still be posted.
-            myThread_cts.Cancel();
-            myThread = null;
+            previewThreadCts.Cancel();
+            previewThread = null;
         }
 
         private void Grid_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
@@ -155,29 +153,29 @@ namespace ThermoAppDekstop.Panels.Home
                 TempUnderCoursor.GetTemperature(SettingsManager.Instance.settings_camera.ColdTemp, Pages.UPage_Home.Image, SettingsManager.Instance.settings_camera.HotTemp - SettingsManager.Instance.settings_camera.ColdTemp, (float)Canvas_InstrumentsOnFrame.ActualWidth, (float)Canvas_InstrumentsOnFrame.ActualHeight);
             }
 
-            double up = position.Y;
-            double down = Canvas_InstrumentsOnFrame.ActualHeight - up;
-            double righ = position.X;
-            double left = Canvas_InstrumentsOnFrame.ActualWidth - righ;
+            double spaceAbove = position.Y;
+            double spaceBelow = Canvas_InstrumentsOnFrame.ActualHeight - spaceAbove;
+            double spaceLeft = position.X;
+            double spaceRight = Canvas_InstrumentsOnFrame.ActualWidth - spaceLeft;
             // The label flips only when one side is larger than the other by more than twice the
             // marker's size. Near the centre the previous alignment is kept, so the label does not
             // flicker. Example: with a height of 20, it moves to Top only when the space above
             // exceeds the space below by more than 40.
-            if (up > down + TempUnderCoursor.ActualHeight * 2)
+            if (spaceAbove > spaceBelow + TempUnderCoursor.ActualHeight * 2)
             {
                 TempUnderCoursor.TempLabel.VerticalAlignment = VerticalAlignment.Top;
             }
-            else if (up + TempUnderCoursor.ActualHeight * 2 < down)
+            else if (spaceAbove + TempUnderCoursor.ActualHeight * 2 < spaceBelow)
             {
                 TempUnderCoursor.TempLabel.VerticalAlignment = VerticalAlignment.Bottom;
             }
             // This return skips only the opposite horizontal check, because nothing follows it.
-            if (righ > left + TempUnderCoursor.ActualWidth * 2)
+            if (spaceLeft > spaceRight + TempUnderCoursor.ActualWidth * 2)
             {
                 TempUnderCoursor.TempLabel.HorizontalAlignment = HorizontalAlignment.Left;
                 return;
             }
-            if (righ + TempUnderCoursor.ActualWidth * 2 < left)
+            if (spaceLeft + TempUnderCoursor.ActualWidth * 2 < spaceRight)
             {
                 TempUnderCoursor.TempLabel.HorizontalAlignment = HorizontalAlignment.Right;
             }
@@ -206,15 +204,15 @@ namespace ThermoAppDekstop.Panels.Home
             {
                 return;
             }
-            foreach (UserControl temp_uc in this.Canvas_InstrumentsOnFrame.Children)
+            foreach (UserControl control in this.Canvas_InstrumentsOnFrame.Children)
             {
-                if (temp_uc is InstrumentsOnFrame.IInstrumentOnFrame)
+                if (control is InstrumentsOnFrame.IInstrumentOnFrame)
                 {
-                    temp_uc.Width = temp_uc.ActualWidth * delta_XPos;
-                    Canvas.SetLeft(temp_uc, Canvas.GetLeft(temp_uc) * delta_XPos);
+                    control.Width = control.ActualWidth * delta_XPos;
+                    Canvas.SetLeft(control, Canvas.GetLeft(control) * delta_XPos);
 
-                    temp_uc.Height = temp_uc.ActualHeight * delta_YPos;
-                    Canvas.SetTop(temp_uc, Canvas.GetTop(temp_uc) * delta_YPos);
+                    control.Height = control.ActualHeight * delta_YPos;
+                    Canvas.SetTop(control, Canvas.GetTop(control) * delta_YPos);
                 }
             }
         }
