@@ -106,13 +106,13 @@ namespace USBSerialThermal
 		{
 			EThermalCompressionMethod CompressionProtocol = EThermalCompressionMethod.None;
 
-			byte Last1 = 13;
-			byte Last2 = 10;
+			byte CarriageReturn = 13;
+			byte LineFeed = 10;
 			int CommandStartPosition = -1;
 			int EndLinePosition = -1;
 			Byte[] Frame;
 
-			byte[] rawVar = new byte[4096]; //основной буфер
+			byte[] readChunk = new byte[4096]; //основной буфер
 
 			Byte[] RawBuffer = new byte[1000000];
 			Int32 RawPosition = 0;
@@ -195,13 +195,13 @@ namespace USBSerialThermal
 							Serial.WriteLine(s);
 						}
 
-						Array.Clear(rawVar, 0, rawVar.Length);
+						Array.Clear(readChunk, 0, readChunk.Length);
 						int ReadCount = 0;
 						
 						try {
 							// A timeout just restarts the loop, so connection state and pending
 							// commands are checked again.
-							ReadCount = Serial.Read(rawVar);
+							ReadCount = Serial.Read(readChunk);
 						}
 						catch (TimeoutException) {
 							continue;
@@ -221,7 +221,7 @@ namespace USBSerialThermal
 							CompressionProtocol = EThermalCompressionMethod.None;
 						}
 
-						Array.Copy(rawVar, 0, RawBuffer, RawPosition, ReadCount);
+						Array.Copy(readChunk, 0, RawBuffer, RawPosition, ReadCount);
 						RawPosition += ReadCount;
 						EndLinePosition = -1;
 
@@ -237,22 +237,22 @@ namespace USBSerialThermal
 								// the current payload start or the last matched line end, and
 								// never at index 0 so the byte before CR can be checked.
 								var startsearch = Math.Max(RawPosition - ReadCount - 12, Math.Max(Math.Max(CommandStartPosition, EndLinePosition + 1), 1));
-								int ii = -1;
+								int lineEnd = -1;
 								for (int i = startsearch; i < RawPosition - 1; i++) {
-									if (RawBuffer[i] == Last1 && RawBuffer[i + 1] == Last2) {
+									if (RawBuffer[i] == CarriageReturn && RawBuffer[i + 1] == LineFeed) {
 										//проверка что стоит цифра или буква для входа. Это исключает новые строки только из символов \n\r
-										if (RawBuffer[i - 1] > (int)'0' && RawBuffer[i - 1] < (int)'z') {
-											ii = i;
+										if (RawBuffer[i - 1] > '0' && RawBuffer[i - 1] < 'z') {
+											lineEnd = i;
 											break;
 										}
 									}
 								}
 
 								// No complete command line yet; wait for more bytes from the port.
-								if (ii < 0)
+								if (lineEnd < 0)
 									goto Reopen;
 
-								EndLinePosition = ii;
+								EndLinePosition = lineEnd;
 								// A line ending earlier than CommandLength bytes into the buffer
 								// cannot hold an 8-byte command before it.
 								if (EndLinePosition < CommandLength)
@@ -261,32 +261,32 @@ namespace USBSerialThermal
 								// The command is the 8 bytes right before CR LF, so "FRAMEEND\r\n"
 								// matches even when payload bytes precede it on the same line.
 								Array.Copy(RawBuffer, EndLinePosition - CommandLength, command, 0, CommandLength);
-								String Commnd = System.Text.Encoding.ASCII.GetString(command);
+								String receivedCommand = System.Text.Encoding.ASCII.GetString(command);
 
-								if (Commnd == Command_Frame_Raw) {
+								if (receivedCommand == Command_Frame_Raw) {
 									// Payload starts right after the header's CR LF; it is held
 									// until FRAMEEND arrives.
 									CommandStartPosition = (EndLinePosition + 2);
 									CompressionProtocol = EThermalCompressionMethod.None;
-								} else if (Commnd == Command_Frame_Compressed_CLR_LL) {
+								} else if (receivedCommand == Command_Frame_Compressed_CLR_LL) {
 									CommandStartPosition = (EndLinePosition + 2);
 									CompressionProtocol = EThermalCompressionMethod.CLR_LL;
-								} else if (Commnd == Command_Frame_Compressed_Rev1) {
+								} else if (receivedCommand == Command_Frame_Compressed_Rev1) {
 									CommandStartPosition = (EndLinePosition + 2);
 									CompressionProtocol = EThermalCompressionMethod.LineR1;
-								} else if (Commnd == Command_Frame_Compressed_Quadratic) {
+								} else if (receivedCommand == Command_Frame_Compressed_Quadratic) {
 									CommandStartPosition = (EndLinePosition + 2);
 									CompressionProtocol = EThermalCompressionMethod.Quadratic;
-								} else if (Commnd == Command_Frame_Compressed_Rev7) {
+								} else if (receivedCommand == Command_Frame_Compressed_Rev7) {
 									CommandStartPosition = (EndLinePosition + 2);
 									CompressionProtocol = EThermalCompressionMethod.LineR7;
-								} else if (Commnd == Command_Frame_Compressed_TileU1) {
+								} else if (receivedCommand == Command_Frame_Compressed_TileU1) {
 									CommandStartPosition = (EndLinePosition + 2);
 									CompressionProtocol = EThermalCompressionMethod.TileU1;
-								} else if (Commnd == Command_Frame_Compressed_TileU2) {
+								} else if (receivedCommand == Command_Frame_Compressed_TileU2) {
 									CommandStartPosition = (EndLinePosition + 2);
 									CompressionProtocol = EThermalCompressionMethod.TileU2;
-								} else if (Commnd == Command_Frame_End) {
+								} else if (receivedCommand == Command_Frame_End) {
 									while (true) {
 										if (CommandStartPosition >= 0) {
 											
@@ -362,7 +362,7 @@ namespace USBSerialThermal
 											// payload start. The loop relies on array having at
 											// least 3 bytes.
 											for (int i = RawPosition; i > array.Length; i--) {
-												if (RawBuffer[i] == Last1 && RawBuffer[i + 1] == Last2 &&
+												if (RawBuffer[i] == CarriageReturn && RawBuffer[i + 1] == LineFeed &&
 												RawBuffer[i - 1] == array[array.Length - 1] &&
 												RawBuffer[i - 2] == array[array.Length - 2] &&
 												RawBuffer[i - 3] == array[array.Length - 3]) {
@@ -382,7 +382,7 @@ namespace USBSerialThermal
 											goto Reopen;
 										}
 									}
-								} else if (Commnd == Command_Ready) {
+								} else if (receivedCommand == Command_Ready) {
 									// ReadySetTime starts the 500 ms settle delay before STARTCMD
 									// is sent.
 									if (!IsReady) {
@@ -399,7 +399,7 @@ namespace USBSerialThermal
 									PartialClearBuffer(EndLinePosition + 2);
 
 									continue;
-								} else if (Commnd == Command_Start) {
+								} else if (receivedCommand == Command_Start) {
 									if (!IsStart) {
 										IsStart = true;
 										if (OnConnect != null)
@@ -410,16 +410,15 @@ namespace USBSerialThermal
 									PartialClearBuffer(EndLinePosition + 2);
 
 									continue;
-								} else if (Commnd == Command_Stop) {
+								} else if (receivedCommand == Command_Stop) {
 									PartialClearBuffer(EndLinePosition + 2);
 									continue;
-								} else if (Commnd == Command_CmdIntrn_Begin) {
+								} else if (receivedCommand == Command_CmdIntrn_Begin) {
 									CommandStartPosition = (EndLinePosition + 2);
-								} else if (Commnd == Command_CmdIntrn_End) {
-									// CMDAUXIL must have been seen first; the FRAMEEND length
-									// stands in here because both end markers are 8 bytes long.
+								} else if (receivedCommand == Command_CmdIntrn_End) {
+									// CMDAUXIL must have been seen first.
 									if (CommandStartPosition > 0) {
-										int RawLength = (EndLinePosition - Command_Frame_End.Length - CommandStartPosition);
+										int RawLength = (EndLinePosition - Command_CmdIntrn_End.Length - CommandStartPosition);
 										// Internal messages longer than 249 bytes are dropped.
 										if (RawLength > 0 && RawLength < 250) {
 											Byte[] buffer = new Byte[RawLength];
@@ -433,11 +432,11 @@ namespace USBSerialThermal
 										}
 									}
 									PartialClearBuffer(EndLinePosition + 2);
-								} else if (Commnd == Command_Message_Begin) {
+								} else if (receivedCommand == Command_Message_Begin) {
 									CommandStartPosition = (EndLinePosition + 2);
-								} else if (Commnd == Command_Message_End) {
+								} else if (receivedCommand == Command_Message_End) {
 									if (CommandStartPosition > 0) {
-										int RawLength = (EndLinePosition - Command_Frame_End.Length - CommandStartPosition);
+										int RawLength = (EndLinePosition - Command_Message_End.Length - CommandStartPosition);
 										if (RawLength > 0) {
 											Byte[] buffer = new Byte[RawLength];
 											Array.Copy(RawBuffer, CommandStartPosition, buffer, 0, RawLength);
@@ -445,7 +444,7 @@ namespace USBSerialThermal
 										}
 									}
 									PartialClearBuffer(EndLinePosition + 2);
-								} else if (Commnd.StartsWith(Command_Error)) {
+								} else if (receivedCommand.StartsWith(Command_Error)) {
 									break;
 								}
 							}

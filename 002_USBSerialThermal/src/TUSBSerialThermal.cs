@@ -40,10 +40,10 @@ namespace USBSerialThermal
         public static string DebugText;
         protected System.Threading.Thread Thread_SerialDecode;
         /// <summary>
-        /// Initial raw buffer of 32832 bytes, which equals Width*Height = 216*152; OnGetRawFrame
-        /// enlarges it if a frame is longer.
+        /// Initial raw buffer of one byte per sensor pixel; OnGetRawFrame enlarges it if a frame is
+        /// longer.
         /// </summary>
-        protected byte[] RawFrame = new byte[32832];
+        protected byte[] RawFrame = new byte[Width * Height];
         protected int RawFrameLength;
         protected EThermalCompressionMethod FrameCompression;
         protected object RawFrameLock = new object();
@@ -78,7 +78,7 @@ namespace USBSerialThermal
             {
                 OnConnect?.Invoke();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -89,7 +89,7 @@ namespace USBSerialThermal
             {
                 OnSerial?.Invoke();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -99,7 +99,7 @@ namespace USBSerialThermal
             {
                 OnDisconnect?.Invoke();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -141,9 +141,8 @@ namespace USBSerialThermal
         protected void ProcessFramesLoop()
         {
             byte[] localRawFrame;
-            // Output buffer reused for every frame; 131328 bytes matches Width*Height*4 =
-            // 216*152*4, one four-byte pixel per sensor pixel.
-            byte[] FrameDataRaw = new byte[131328];
+            // Output buffer reused for every frame, one four-byte pixel per sensor pixel.
+            byte[] FrameDataRaw = new byte[Width * Height * 4];
             // The loop never exits on its own; Dispose aborts the thread. Exceptions outside the
             // per-mode handlers are swallowed so one bad frame cannot end decoding.
             while (true)
@@ -310,7 +309,7 @@ namespace USBSerialThermal
 
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
             }
@@ -456,7 +455,7 @@ namespace USBSerialThermal
                     Send_ThermalConfig = true;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -641,14 +640,14 @@ namespace USBSerialThermal
             {
                 Thread_SerialDecode.Abort();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             try
             {
                 ThermalImagerSerialView.Dispose();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -688,7 +687,7 @@ namespace USBSerialThermal
                     count = 0;
                     continue;
                 }
-                float temp = ((float)imageBytes[i] - (float)min) / amplitude;
+                float temp = (imageBytes[i] - min) / amplitude;
                 imageBytes[i] = (byte)(temp * 255);
                 count++;
             }

@@ -182,11 +182,11 @@ namespace USBSerialThermal
 
             sendThermalConfig = false;
 
-            string Json = ThermalConfig.ToString();
+            string Message = ThermalConfig.ToString();
 
             // The payload length is written as three digits. Example: 42 chars gives "042".
             SendCommand(
-                $"CMDAUXIL\r\n8{Json.Length:D3}{Json}CMDAXEND");
+                $"CMDAUXIL\r\n8{Message.Length:D3}{Message}CMDAXEND");
 
             DateTime start = DateTime.Now;
 
@@ -975,16 +975,16 @@ namespace USBSerialThermal
         {
             try
             {
-                byte[] Buffer = TEncodeU2.DecodeImage(
+                byte[] grayFrame = TEncodeU2.DecodeImage(
                     encodedFrame,
-                    216, 152, 8);
+                    TUSBSerialThermal.Width, TUSBSerialThermal.Height, 8);
 
-                // 216 × 152 × 4 bytes BGRA = 131328.
-                byte[] Buffer2 = new byte[131328];
+                // Four bytes (BGRA) per pixel.
+                byte[] bgraFrame = new byte[TUSBSerialThermal.Width * TUSBSerialThermal.Height * 4];
 
-                TThermalImageProcessing.ConvertGrayscaleToBGRA(Buffer, Buffer2, 216, 152);
+                TThermalImageProcessing.ConvertGrayscaleToBGRA(grayFrame, bgraFrame, TUSBSerialThermal.Width, TUSBSerialThermal.Height);
 
-                byte[] BufferInter = InterpolationData(Buffer2);
+                byte[] stretchedFrame = InterpolationData(bgraFrame);
 
                 // OnStart fires once per connection; SetConnectionState(false) re-arms it.
                 if (!isSendStartEvent)
@@ -993,7 +993,7 @@ namespace USBSerialThermal
                     OnStart?.Invoke();
                 }
 
-                OnFrameCaptured?.Invoke(BufferInter, 216, 152, 0);
+                OnFrameCaptured?.Invoke(stretchedFrame, TUSBSerialThermal.Width, TUSBSerialThermal.Height, 0);
             }
             catch (Exception ex)
             {
@@ -1038,12 +1038,12 @@ namespace USBSerialThermal
                 }
                 else if (command.StartsWith("CONFIG="))
                 {
-                    string json = command.Replace("CONFIG=", string.Empty);
+                    string configText = command.Replace("CONFIG=", string.Empty);
 
                     // Publishing the object is what GetThermalConfigAsync polls for, so it is set
                     // only once a full CONFIG reply has been read into it.
                     var config = new SThermalConfig();
-                    if (config.FromString(json)) receivedThermalConfig = config;
+                    if (config.FromString(configText)) receivedThermalConfig = config;
                 }
                 else if (command.StartsWith("CONFIG_OK") ||
                          command.StartsWith("CFG_OK") ||

@@ -14,13 +14,13 @@ namespace USBSerialThermal.Encoding
         /// </summary>
         public static void EncodeImageR8(byte[] rawImage, int BoxSize, out byte[] cmprsImage, out int compLength)
         {
-            int imgW = 216;
-            int imgH = 152;
+            int imgW = TUSBSerialThermal.Width;
+            int imgH = TUSBSerialThermal.Height;
 
             int boxHCount = imgW / BoxSize;
             int boxVCount = imgH / BoxSize;
 
-            compLength = (216 * 152 / (BoxSize * BoxSize)) * 3;
+            compLength = (imgW * imgH / (BoxSize * BoxSize)) * 3;
             cmprsImage = new byte[compLength];
             int globalIndex = 0;
 
@@ -125,19 +125,19 @@ namespace USBSerialThermal.Encoding
             min = 0;
             max = 255;
 
-            int tmpMin = 0;
-            int tmpMax = 0;
+            int minSum = 0;
+            int maxSum = 0;
 
             switch (angle)
             {
                 case 0:
                     for (int y = 0; y < boxSize; y++)
                     {
-                        tmpMin += box[0, y];
-                        tmpMax += box[boxSize - 1,  y];
+                        minSum += box[0, y];
+                        maxSum += box[boxSize - 1,  y];
                     }
-                    min = (byte)(tmpMin / boxSize);
-                    max = (byte)(tmpMax / boxSize);
+                    min = (byte)(minSum / boxSize);
+                    max = (byte)(maxSum / boxSize);
                     break;
                 case 45:
                     min = box[0, 0];
@@ -146,11 +146,11 @@ namespace USBSerialThermal.Encoding
                 case 90:
                     for (int x = 0; x < boxSize; x++)
                     {
-                        tmpMin += box[x, 0];
-                        tmpMax += box[x, boxSize - 1];
+                        minSum += box[x, 0];
+                        maxSum += box[x, boxSize - 1];
                     }
-                    min = (byte)(tmpMin / boxSize);
-                    max = (byte)(tmpMax / boxSize);
+                    min = (byte)(minSum / boxSize);
+                    max = (byte)(maxSum / boxSize);
                     break;
                 case 135:
                     min = box[0, boxSize - 1];
@@ -272,7 +272,7 @@ namespace USBSerialThermal.Encoding
             {
                 for (int y = 0; y < size; y++)
                 {
-                    double diff = (double)matrix1[x, y] - (double)matrix2[x, y];
+                    double diff = matrix1[x, y] - matrix2[x, y];
                     sum += diff * diff;
                 }
             }

@@ -18,8 +18,8 @@ namespace USBSerialThermal.Encoding
 
         public static void EncodeImage(byte[] rawImage, int BoxSize, out byte[] cmprsImage, out int compLength)
         {
-            int imgW = 216;
-            int imgH = 152;
+            int imgW = TUSBSerialThermal.Width;
+            int imgH = TUSBSerialThermal.Height;
 
             var delta = 16;
 

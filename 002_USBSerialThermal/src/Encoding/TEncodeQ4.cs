@@ -17,15 +17,15 @@ namespace USBSerialThermal.Encoding
             {
                 for (int j = 0; j < decWidth; j++)
                 {
-                    int iODouble = j * 2;
-                    int iORight = iODouble + 1;
-                    int iODown = i * 2;
-                    int iODownRight = iODown + 1;
+                    int left = j * 2;
+                    int right = left + 1;
+                    int top = i * 2;
+                    int bottom = top + 1;
                     // Integer average, truncated: 1, 2, 2, 2 gives 1.
-                    int combined = (rawImage[iODown * width + iODouble] +
-                                    rawImage[iODown * width + iORight] +
-                                    rawImage[iODownRight * width + iODouble] +
-                                    rawImage[iODownRight * width + iORight]) / 4;
+                    int combined = (rawImage[top * width + left] +
+                                    rawImage[top * width + right] +
+                                    rawImage[bottom * width + left] +
+                                    rawImage[bottom * width + right]) / 4;
 
                     cmprsImage[(i * decWidth) + j] = (byte)combined;
                 }

@@ -16,8 +16,8 @@ namespace USBSerialThermal.Encoding
 
         public static void EncodeImage(byte[] rawImage, int BoxSize, out byte[] cmprsImage, out int compLength)
         {
-            int imgW = 216;
-            int imgH = 152;
+            int imgW = TUSBSerialThermal.Width;
+            int imgH = TUSBSerialThermal.Height;
 
             int boxHCount = imgW / BoxSize;
             int boxVCount = imgH / BoxSize;
@@ -37,7 +37,7 @@ namespace USBSerialThermal.Encoding
                     byte currMin = 255;
                     byte currMax = 0;
 
-                    Int32 Index = 0;
+                    Int32 boxIndex = 0;
                     for (int i = 0; i < BoxSize; i++)
                     {
                         for (int j = 0; j < BoxSize; j++)
@@ -45,10 +45,10 @@ namespace USBSerialThermal.Encoding
                             int boxOffset = (h * (BoxSize)) + j;
                             int index = ((v * BoxSize) + i) * imgW + boxOffset;
                             var value = rawImage[index];
-                            boxRaw[Index] = value;
+                            boxRaw[boxIndex] = value;
                             currMin = Math.Min(currMin, value);
                             currMax = Math.Max(currMax, value);
-                            Index++;
+                            boxIndex++;
                         }
                     }
 
@@ -98,9 +98,9 @@ namespace USBSerialThermal.Encoding
             // unrecognised tag still advances one box.
             for (int i = 0; i < data.Length; i++)
             {
-                byte FLAG = data[i];
+                byte tag = data[i];
 
-                if (FLAG == (byte)EEncodeSubboxType.RAW)
+                if (tag == (byte)EEncodeSubboxType.RAW)
                 {
                     Array.Copy(data, i + 1, box, 0, BoxSize * BoxSize);
                     i += BoxSize * BoxSize;
@@ -114,7 +114,7 @@ namespace USBSerialThermal.Encoding
                         }
                     }
                 }
-                else if (FLAG == (byte)EEncodeSubboxType.QUAD)
+                else if (tag == (byte)EEncodeSubboxType.QUAD)
                 {
                     Array.Copy(data, i + 1, box, 0, BoxSize * BoxSize / 4);
                     var parsed = TEncodeQ4.DecodeBox(box, BoxSize);
@@ -124,14 +124,14 @@ namespace USBSerialThermal.Encoding
                     {
                         for (int k = 0; k < BoxSize; k++)
                         {
-                            int tmpIdx = currH * BoxSize + k;
-                            int index = (currV * BoxSize + j) * width + tmpIdx;
+                            int column = currH * BoxSize + k;
+                            int index = (currV * BoxSize + j) * width + column;
                             // DecodeBox returns [x, y], so k is the column.
                             img[index] = parsed[k, j];
                         }
                     }
                 }
-                else if (FLAG == (byte)EEncodeSubboxType.R8_GRADIENT)
+                else if (tag == (byte)EEncodeSubboxType.R8_GRADIENT)
                 {
                     // A gradient box is 3 bytes: angle, start value and end value, as in TCodecR8.
                     var angle = data[i + 1];
@@ -145,8 +145,8 @@ namespace USBSerialThermal.Encoding
                     {
                         for (int k = 0; k < BoxSize; k++)
                         {
-                            int tmpIdx = currH * BoxSize + k;
-                            int index = (currV * BoxSize + j) * width + tmpIdx;
+                            int column = currH * BoxSize + k;
+                            int index = (currV * BoxSize + j) * width + column;
                             img[index] = parsed[k, j];
                         }
                     }

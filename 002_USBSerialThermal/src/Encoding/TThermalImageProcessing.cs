@@ -46,16 +46,16 @@ namespace USBSerialThermal.Encoding
         {
             byte[] Frame = new byte[Width * Height];
             int id = 0;
-            int searchSatart = 1;
-            for (int ii = searchSatart; ii < Data.Length; ii += 4)
+            int FirstRecord = 1;
+            for (int ii = FirstRecord; ii < Data.Length; ii += 4)
             {
-                int State = Data[ii];
-                short ImVal = BitConverter.ToInt16(Data, ii + 1);
+                int RunLength = Data[ii];
+                short Slope = BitConverter.ToInt16(Data, ii + 1);
                 float BaseIntens = Data[ii + 3];
-                float Scale = ImVal / 100f;
+                float Scale = Slope / 100f;
                 // Runs that would pass the end of the frame are cut off at Frame.Length. Pixels
                 // with no record covering them stay 0.
-                for (int jj = 0; jj < State && id < Frame.Length; id++, jj++)
+                for (int jj = 0; jj < RunLength && id < Frame.Length; id++, jj++)
                 {
                     float Val = Scale * jj + BaseIntens;
                     // Clamping before the cast keeps a negative or steep slope from wrapping
@@ -131,16 +131,16 @@ namespace USBSerialThermal.Encoding
         {
             try
             {
-                byte[] Data2 = new byte[4 * Width * Heigth];
+                byte[] BgraFrame = new byte[4 * Width * Heigth];
                 for (int ii = 0; ii < 4 * Width * Heigth; ii += 4)
                 {
-                    Data2[ii] = Data[ii / 4];
-                    Data2[ii + 1] = Data[ii / 4];
-                    Data2[ii + 2] = Data[ii / 4];
-                    Data2[ii + 3] = byte.MaxValue;
+                    BgraFrame[ii] = Data[ii / 4];
+                    BgraFrame[ii + 1] = Data[ii / 4];
+                    BgraFrame[ii + 2] = Data[ii / 4];
+                    BgraFrame[ii + 3] = byte.MaxValue;
                 }
 
-                return Data2;
+                return BgraFrame;
             }
             catch (Exception)
             {
