@@ -12,8 +12,8 @@ namespace ThermalCamera
 {
     public class TCameraDevice
     {
-        public const int Width = 216;
-        public const int Height = 152;
+        public const int Width = TUSBSerialThermal.Width;
+        public const int Height = TUSBSerialThermal.Height;
 
         private readonly object sync = new object();
         private readonly Queue<byte[]> outgoing = new Queue<byte[]>();
