@@ -67,12 +67,12 @@ namespace ThermoAppDekstop.Pages.Info
         /// </summary>
         public bool CheckAdobeReaderInstalled()
         {
-            Microsoft.Win32.RegistryKey readerKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software");
-            Microsoft.Win32.RegistryKey adobeKey = readerKey.OpenSubKey("Adobe");
+            Microsoft.Win32.RegistryKey softwareKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software");
+            Microsoft.Win32.RegistryKey adobeKey = softwareKey.OpenSubKey("Adobe");
             if (adobeKey == null)
             {
                 // Check for "Policies" key
-                Microsoft.Win32.RegistryKey policiesKey = readerKey.OpenSubKey("Policies");
+                Microsoft.Win32.RegistryKey policiesKey = softwareKey.OpenSubKey("Policies");
                 if (policiesKey == null)
                 {
                     return false;
@@ -84,8 +84,8 @@ namespace ThermoAppDekstop.Pages.Info
 
             if (adobeKey != null)
             {
-                Microsoft.Win32.RegistryKey readerKey2 = adobeKey.OpenSubKey("Acrobat Reader");
-                if (readerKey2 != null)
+                Microsoft.Win32.RegistryKey readerKey = adobeKey.OpenSubKey("Acrobat Reader");
+                if (readerKey != null)
                 {
                     return true;
                 }

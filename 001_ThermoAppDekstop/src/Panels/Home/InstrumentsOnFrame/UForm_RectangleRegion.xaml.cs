@@ -330,10 +330,10 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
         /// <summary>
         /// A height increase is refused when the region already touches the top or bottom edge.
         /// Only the edge that the dragged handle moves is checked; with no sender both edges are
-        /// checked, and IgnareCheck skips both checks. The result is kept within 0 to the canvas
+        /// checked, and IgnoreCheck skips both checks. The result is kept within 0 to the canvas
         /// height.
         /// </summary>
-        public void SetHeight(double NewHeight, bool IgnareCheck = false, object sender = null)
+        public void SetHeight(double NewHeight, bool IgnoreCheck = false, object sender = null)
         {
             if (Parent == null)
             {
@@ -362,7 +362,7 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
                 }
             }
 
-            if (!IgnareCheck)
+            if (!IgnoreCheck)
             {
                 if (yParent <= 0 && HeightChange > 0 && topCheck) return;
                 if (topLeftDistanceToParent <= 0 && HeightChange > 0 && bottomCheck) return;
@@ -390,7 +390,7 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
         /// <summary>
         /// This mirrors SetHeight on the horizontal axis, using the left and right edges.
         /// </summary>
-        public void SetWidth(double NewWidth, bool IgnareCheck = false, object sender = null)
+        public void SetWidth(double NewWidth, bool IgnoreCheck = false, object sender = null)
         {
             if (Parent == null)
             {
@@ -418,7 +418,7 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
                 }
             }
 
-            if (!IgnareCheck)
+            if (!IgnoreCheck)
             {
                 if (xParent <= 0 && WidthChange > 0 && leftCheck) return;
                 if (topLeftDistanceToParent <= 0 && WidthChange > 0 && rightCheck) return;

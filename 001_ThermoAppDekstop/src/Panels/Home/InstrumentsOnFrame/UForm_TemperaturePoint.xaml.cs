@@ -105,8 +105,8 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
             var UpPartHeight = Canvas.GetTop(this);
             var DownPartWidth = MyParent.ActualHeight - UpPartHeight - grid.ActualHeight;
             
-            var LeftPartWeitgh = Canvas.GetLeft(this);
-            var RightPartWidth = MyParent.ActualWidth - LeftPartWeitgh - grid.ActualWidth;
+            var LeftPartWidth = Canvas.GetLeft(this);
+            var RightPartWidth = MyParent.ActualWidth - LeftPartWidth - grid.ActualWidth;
             if (UpPartHeight > DownPartWidth + ActualHeight * 2)
             {
                 //Высота грида с лэйблом осталась той же, но лэйбл и грид поменялись местами, и высоту грида с лэйблом надо "убрать" из OffsetTop
@@ -139,7 +139,7 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
             // The horizontal swap works the same way as the vertical one. Each swap only fires
             // when both alignments are not already in their target state, so the offset is applied
             // once per crossing.
-            if (LeftPartWeitgh > RightPartWidth + ActualWidth * 2)
+            if (LeftPartWidth > RightPartWidth + ActualWidth * 2)
             {
                 if (TempLabel.HorizontalAlignment != HorizontalAlignment.Left && CrossGrid.HorizontalAlignment != HorizontalAlignment.Right)
                 {
@@ -150,7 +150,7 @@ namespace ThermoAppDekstop.Panels.Home.InstrumentsOnFrame
                     CrossGrid.HorizontalAlignment = HorizontalAlignment.Right;
                 }
             }
-            else if (LeftPartWeitgh + ActualWidth * 2 < RightPartWidth)
+            else if (LeftPartWidth + ActualWidth * 2 < RightPartWidth)
             {
                 if (TempLabel.HorizontalAlignment != HorizontalAlignment.Right && CrossGrid.HorizontalAlignment != HorizontalAlignment.Left)
                 {
